@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DraveRia
+{
+    public partial class App : Application
+    {
+    }
+}

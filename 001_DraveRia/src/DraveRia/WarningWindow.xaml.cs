@@ -1,0 +1,256 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Interop;
+using System.Windows.Media.Effects;
+using System.Timers;
+using TalviVel;
+using System.Diagnostics;
+using System.Windows.Media.Animation;
+using System.Security;
+using System.Runtime.InteropServices;
+using NSSModel;
+using NSSPluginInterface;
+using ProtoType;
+
+namespace DraveRia
+{
+    public partial class WarningWindow : Window
+    {
+        private HwndSource hwndSource = null;
+        private HwndSourceHook hshHwndSourceHook;
+        public static RoutedCommand scClosedCommand = new RoutedCommand();
+        public WarningWindow()
+        {
+            InitializeComponent();
+            ChangeLocation();
+            LoadImage();
+            ResetLanguage();
+            scClosedCommand.InputGestures.Add(new KeyGesture(Key.F4, ModifierKeys.Alt));
+            CommandBindings.Add(new CommandBinding(scClosedCommand, closeWindows));
+        }
+
+        /// <summary>
+        /// 載入成功
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            hwndSource = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
+            if (hwndSource != null)
+            {
+                hshHwndSourceHook = new System.Windows.Interop.HwndSourceHook(WndProc);
+                hwndSource.AddHook(hshHwndSourceHook);
+            }
+        }
+
+        public virtual IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref Boolean handled)
+        {
+            switch (msg)
+            {
+                default:
+                    break;
+            }
+            return IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// 載入圖片
+        /// </summary>
+        public void LoadImage()
+        {
+            if (File.Exists(InitWindow.UiFolder + "\\Position.ini") == false)
+            {
+                return;
+            }
+            Uri _uri;
+            ImageSource _image;
+            GetIniFile gii = new GetIniFile(InitWindow.UiFolder + "\\Position.ini");
+            Boolean _bLogo = false;
+
+            #region "LOGO"
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Logo", (int)0));
+            if (_bLogo == true)
+            {
+                _uri = new Uri(System.Windows.Forms.Application.StartupPath + "\\UI\\Default\\Company_logo_name.png", UriKind.Absolute);
+                _image = new BitmapImage(_uri);
+                imCompanyLogo.Source = _image;
+            }
+            #endregion
+
+            #region "背景"
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Background", (int)0));
+            if (_bLogo == true)
+            {
+                _uri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Startup_bg.png", UriKind.Absolute);
+                _image = new BitmapImage(_uri);
+                imBackground.Source = _image;
+                this.Width = _image.Width;
+                this.Height = _image.Height;
+                var bc = new BrushConverter();
+                brBase.BorderBrush = (Brush)bc.ConvertFrom("#00FFFFFF");
+                brBase.Background = (Brush)bc.ConvertFrom("#00FFFFFF");
+                grBase.Background = (Brush)bc.ConvertFrom("#00FFFFFF");
+            }
+            #endregion
+
+            #region "標題"
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Title", (int)1));
+            if(_bLogo == false)
+            {
+                lbProductName.Visibility = Visibility.Hidden;
+            }
+            #endregion
+
+            #region "MSG"
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Message", (int)0));
+            if (_bLogo == true)
+            {
+                var bc = new BrushConverter();
+                tbkMsg.Foreground = (Brush)bc.ConvertFrom(gii.GetStrValue("Startup", "MsgFontColor", "#FFFFFFFF"));
+                tbkMsg.FontSize = gii.GetIntValue("Startup", "MsgFontSize", 12);
+                tbkMsg.Margin = Utility.String2Thickness(gii.GetStrValue("Startup", "MsgMargin", "0,60,0,0"));
+            }
+            #endregion
+        }
+
+        /// <summary>
+        /// 變更公司LOGO位置
+        /// </summary>
+        public void ChangeLocation()
+        {
+            if (File.Exists(InitWindow.UiFolder + "\\Position.ini") == false)
+            {
+                return;
+            }
+            GetIniFile gii = new GetIniFile(InitWindow.UiFolder + "\\Position.ini");
+
+            try
+            {
+                var bc = new BrushConverter();
+                string colorStr = gii.GetStrValue("Company", "Color", "#FFF0F0F0");
+                brBase.Background = (Brush)bc.ConvertFrom(colorStr);
+                grBase.Background = (Brush)bc.ConvertFrom(colorStr);
+                if (Convert.ToBoolean(gii.GetIntValue("Company", "Visible", (int)0)) == true)
+                {
+                    imCompanyLogo.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    imCompanyLogo.Visibility = Visibility.Collapsed;
+                }
+                imCompanyLogo.Height = (double)gii.GetIntValue("Company", "Height", (int)30);
+                imCompanyLogo.Width = (double)gii.GetIntValue("Company", "Width", (int)113);
+                imCompanyLogo.Margin = new Thickness((double)gii.GetIntValue("Company", "Left", (int)10), (double)gii.GetIntValue("Company", "Top", (int)4), 0, 0);
+            }
+            catch { }
+            gii.Dispose();
+        }
+
+        /// <summary>
+        /// 取消執行
+        /// </summary>
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            Process.GetCurrentProcess().Kill();
+        }
+
+        /// <summary>
+        /// 說明文件開啟
+        /// </summary>
+        private void btnHelp_Click(object sender, RoutedEventArgs e)
+        {
+            String pdfpath = System.Windows.Forms.Application.StartupPath + "\\TroubleShooting.pdf";
+            if (File.Exists(pdfpath))
+            {
+                Process process = new Process();
+                process.StartInfo.FileName = pdfpath;
+                process.Start();
+            }
+        }
+        private void btnTry_Click(object sender, RoutedEventArgs e)
+        {
+            PMSystem.OutputDebugMessage_F("In");
+            int handle = Utility.FindWindow(null, "GoShareMonitor#");
+            if(handle > 0)
+            {
+                Utility.PostMessage(handle, 8193u, (int)0, (int)0);
+                PMSystem.OutputDebugMessage_F("Send recall nScreenShare command!");
+            }
+            Process.GetCurrentProcess().Kill();
+        }
+
+        /// <summary>
+        /// 變更語系
+        /// </summary>
+        public void ResetLanguage()
+        {
+            string _sSSsection = "WarningWindow";
+
+            if (File.Exists(InitWindow.UiFolder + "\\Functions.ini") == false)
+                return;
+
+            GetIniFile gii = new GetIniFile(InitWindow.UiFolder + "\\Functions.ini");
+            try
+            {
+                Title = GuiService.GetDefaultGuiService().GetLanuageString(
+                    gii.GetStrValue(_sSSsection, "WINDOW_TITLE", "TITLE"),
+                    _sSSsection,
+                    CustomerInfo.m_NssProductionName
+                    );
+                lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                    gii.GetStrValue(_sSSsection, "LABEL_PRODUCT_NAME", "PRODUCT_NAME"),
+                    _sSSsection,
+                    "ScreenShare"
+                    );
+                tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString(
+                    gii.GetStrValue(_sSSsection, "LABEL_CONNECT_MESSAGE", "CONNECT_MESSAGE"),
+                    _sSSsection,
+                    "Connection Failed"
+                    );
+                btnHelp.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                    gii.GetStrValue(_sSSsection, "BUTTON_HELP", "HELP"),
+                    _sSSsection,
+                    "Help"
+                    );
+                btnCancel.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                    gii.GetStrValue(_sSSsection, "BUTTON_CANCEL", "CANCEL"),
+                    _sSSsection,
+                    "Cancel"
+                    );
+                btnTry.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                    gii.GetStrValue(_sSSsection, "BUTTTON_TRY", "TRY"),
+                    _sSSsection,
+                    "Try Again"
+                    );
+            }
+            catch { }
+            gii.Dispose();
+        }
+        private void brBase_MouseMove(object sender, MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
+        }
+
+        private void brBase_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if(e.LeftButton == MouseButtonState.Pressed && ResizeMode != System.Windows.ResizeMode.NoResize)
+            {
+                ResizeMode = System.Windows.ResizeMode.NoResize;
+                UpdateLayout();
+            }
+        }
+        private void closeWindows(object sender, ExecutedRoutedEventArgs e)
+        {
+            this.btnCancel_Click(this, null);
+        }
+    }
+}
