@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace IxroVo
 {
     public enum PMDomainStatus
@@ -31,6 +33,20 @@ namespace IxroVo
     /// Implicit numbering from zero, so inserting a member shifts every later code; append new
     /// codes at the end.
     /// </summary>
-    public enum PMPlayerError { kPMSError_NoError = 0x00, kPMSError_FeatureNotSupport, kPMSError_PeerUnreachable, kPMSError_PeerNotAccept, kPMSError_AuthenticationFailed, kPMSError_Command_HandlerNotFound, kPMSError_Command_ParseError, kPMSError_OtherError, kPMSError_PeerNotAccept_MaxClient, kPMSError_PeerNotAccept_FeatureExist, kPMSError_Channel_Block, kPMSError_PeerNotAccept_JoinerExist, kPMSError_PeerNotAccept_NotCompatible };
+    public enum PMPlayerError { kPMSError_NoError = 0x00, kPMSError_FeatureNotSupport, kPMSError_PeerUnreachable, kPMSError_PeerNotAccept, kPMSError_AuthenticationFailed, kPMSError_Command_HandlerNotFound, kPMSError_Command_ParseError, kPMSError_OtherError, kPMSError_PeerNotAccept_MaxClient, kPMSError_PeerNotAccept_FeatureExist, kPMSError_Channel_Block, kPMSError_PeerNotAccept_JoinerExist, kPMSError_PeerNotAccept_NotCompatible, NON_BLOCK, CANNOT_CONNECT, INVALID_RECORD };
     public delegate void PropertyEventHandler(object oldValue, object newValue);
+
+    /// <summary>
+    /// A command's reply handler, and the handler of a command that the peer sends: InData holds
+    /// the values received, OutData takes the values the handler answers with.
+    /// </summary>
+    public delegate void PMCommandHandler(Dictionary<string, object> InData, Dictionary<string, object> OutData);
+
+    /// <summary>
+    /// The check points the engine reports under "Notification_CheckPoints"; the values are the
+    /// engine's own.
+    /// </summary>
+    public enum PMCheckPointType
+    {
+    }
 }

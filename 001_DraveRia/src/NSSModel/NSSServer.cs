@@ -565,7 +565,7 @@ namespace NSSModel
             // ConnectStatus only reaches 0 after all the setup above, so handlers for this change
             // see a connected session.
             ConnectStatus = 0;
-            return PMPlayerError.NO_ERROR;
+            return PMPlayerError.kPMSError_NoError;
         }
 
         public PMPlayerError Relogin()
@@ -751,7 +751,7 @@ namespace NSSModel
             InData.Add("Password", newPassword);
 
             int err = m_CommandAssistant.IssueTo(m_CSPBC, "SetAdminPassword", InData, 0, false, false);
-            if (err == 0)
+            if (err != 0)
                 return -1;
             else
                 return 0;
@@ -762,7 +762,7 @@ namespace NSSModel
             Dictionary<string, Object> InData = new Dictionary<string, Object>();
 
             int err = m_CommandAssistant.IssueTo(m_CSPBC, "ResetAdminPassword", InData, 0, false, false);
-            if (err == 0)
+            if (err != 0)
                 return -1;
             else
                 return 0;
@@ -907,7 +907,7 @@ namespace NSSModel
             // change.
             CurrentFeature.OnFeatureRestart();
             Dictionary<string, object> InData = new Dictionary<string, object>();
-            InData.Add("Mode", (int)PMStream_AttributeSet.DIMENSION);
+            InData.Add("Mode", (int)PMStream_AttributeSet.kStreamAS_VideoDimension);
             InData.Add("FeatureID", NSSFeature.TranslateFeatureID(Feature.m_FeatureID));
             InData.Add("Width", Width);
             InData.Add("Height", Height);
@@ -1141,6 +1141,9 @@ namespace NSSModel
 
         private delegate void SetModeContextInGUIThread(int controlMode, bool bAdm);
         private delegate void SetOutContextInGUIThread();
+        private delegate void SetFeatureRunningContextInGUIThread(string FeatureName, Object hFeature);
+        private delegate void SetFeatureStoppedContextInGUIThread(string FeatureName, Object hFeature);
+        private delegate void SetFeatureSuspendContextInGUIThread(string FeatureName, Object hFeature);
 
         private delegate void StartFeatureRequestInGUIThread(UInt32 FeatureID);
 
