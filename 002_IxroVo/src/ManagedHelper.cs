@@ -43,6 +43,12 @@ namespace IxroVo
     public delegate void PMCommandHandler(Dictionary<string, object> InData, Dictionary<string, object> OutData);
 
     /// <summary>
+    /// A data receiver's handler: "Ticket" and "Event" (uint) of each data event; for received
+    /// data (Event 0x0002) also "DataLen" (uint) and "Data" (IntPtr, valid during the call).
+    /// </summary>
+    public delegate void PMDataEventHandler(Dictionary<string, object> InData);
+
+    /// <summary>
     /// The check points the engine reports under "Notification_CheckPoints"; the values are the
     /// engine's own.
     /// </summary>

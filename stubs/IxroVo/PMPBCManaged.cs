@@ -15,6 +15,7 @@ namespace IxroVo
         internal string m_OwnerID;
         internal object m_FeatureHandle = null;
         internal bool m_bConnected = true;
+        internal DataServiceManaged m_DataService = new DataServiceManaged();
 
         internal PMPBCManaged(ReceiverBox Box, string OwnerID)
         {
@@ -69,6 +70,28 @@ namespace IxroVo
                 OnReturn(reply, new Dictionary<string, object>());
             });
             return new PMJobManaged();
+        }
+
+        /// <summary>
+        /// Sends a command through an opened message exchange to the peer client it names.
+        /// </summary>
+        public bool IssueCommand2Peer(string Name, Dictionary<string, object> InData, PMCommandHandler OnReturn, uint MsgExchangeID)
+        {
+            if (!m_bConnected)
+                return false;
+            PMPlayerManaged.Post(delegate ()
+            {
+                OnReturn(m_Box.AnswerPeer(this, Name, InData, MsgExchangeID), new Dictionary<string, object>());
+            });
+            return true;
+        }
+
+        public bool GetServiceProvider(string ServiceName, ref object Service)
+        {
+            if (ServiceName != "PlayerService_DataService")
+                return false;
+            Service = m_DataService;
+            return true;
         }
 
         internal void ReportFeatureState(string FeatureName, object FeatureHandle, int State)

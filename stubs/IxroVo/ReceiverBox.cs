@@ -2,8 +2,12 @@
 // state a box keeps (its joiners, the moderator and the moderator account, each session's feature)
 // and answers the engine stand-in's commands and jobs from that state, on the engine's thread.
 // Its address is the setting IXROVO_RECEIVER_ADDRESS (environment), 127.0.0.1 when unset.
+// A joiner's screen preview is a blank image of the size asked for.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 
 namespace IxroVo
 {
@@ -18,6 +22,16 @@ namespace IxroVo
         private string m_ModeratorPassword = "";
         private bool m_bModeratorPasswordSet = false;
         private uint m_LastFeatureHandle = 0;
+        private uint m_LastExchangeID = 0;
+        private HashSet<uint> m_MsgExchanges = new HashSet<uint>();
+        private static readonly string[,] g_SettingCommands = {
+            { "GetOutputType", "Type" }, { "GetAudioMute", "Mute" }, { "GetAudioVolume", "Volume" },
+            { "GetRadioBand", "RadioBand" }, { "GetResolution", "Res" },
+            { "SetAudioMute", "Mute" }, { "SetAudioVolume", "Volume" }, { "SetResolution", "Res" }, { "SetAspectRatio", "Ratio" } };
+        // The receiver's settings: output type (0 analog, 1 digital), mute, volume, radio band
+        // (GHz), resolution index 1..15 and aspect ratio code.
+        private Dictionary<string, int> m_Settings = new Dictionary<string, int> {
+            { "Type", 1 }, { "Mute", 0 }, { "Volume", 5 }, { "RadioBand", 2 }, { "Res", 10 }, { "Ratio", 4 } };
 
         /// <summary>
         /// The joiner id of the client that moderates, null while none does.
@@ -157,8 +171,60 @@ namespace IxroVo
                     m_ModeratorPassword = "";
                     m_bModeratorPasswordSet = false;
                     return Reply(PMPlayerError.kPMSError_NoError);
+                case "GetPlayerAttributes":
+                    reply = new Dictionary<string, object>();
+                    foreach (KeyValuePair<string, int> setting in m_Settings)
+                        reply[setting.Key] = setting.Value;
+                    return reply;
+                case "PM_PBC_CMD_OpenMsgDataExchange":
+                    if (!m_Joiners.Contains((string)InData["JoinerID_0"]))
+                        return Reply(PMPlayerError.kPMSError_PeerUnreachable);
+                    reply = Reply(PMPlayerError.kPMSError_NoError);
+                    reply["MsgExchangeID"] = ++m_LastExchangeID;
+                    reply["DataExchangeID"] = ++m_LastExchangeID;
+                    m_MsgExchanges.Add((uint)reply["MsgExchangeID"]);
+                    return reply;
+            }
+            for (int i = 0; i < g_SettingCommands.GetLength(0); i++)
+            {
+                if (g_SettingCommands[i, 0] != Command)
+                    continue;
+                string key = g_SettingCommands[i, 1];
+                if (Command.StartsWith("Set"))
+                {
+                    m_Settings[key] = Convert.ToInt32(InData[key]);
+                    return Reply(PMPlayerError.kPMSError_NoError);
+                }
+                reply = new Dictionary<string, object>();
+                reply[key] = m_Settings[key];
+                return reply;
             }
             return Reply(PMPlayerError.kPMSError_Command_HandlerNotFound);
+        }
+
+        /// <summary>
+        /// A preview of the peer's screen goes, after the answer, to the data receiver that the
+        /// request names.
+        /// </summary>
+        internal Dictionary<string, object> AnswerPeer(PMPBCManaged From, string Command, Dictionary<string, object> InData, uint MsgExchangeID)
+        {
+            if (Command != "PM_DTS_CMD_GetPreview2")
+                return Reply(PMPlayerError.kPMSError_Command_HandlerNotFound);
+            uint ticket = Convert.ToUInt32(InData["RxTicket"]);
+            if (!m_MsgExchanges.Contains(MsgExchangeID) || !From.m_DataService.IsReceiver(ticket))
+                return Reply(PMPlayerError.kPMSError_Channel_Block);
+
+            byte[] frame;
+            using (Bitmap screen = new Bitmap(Convert.ToInt32(InData["Width"]), Convert.ToInt32(InData["Height"])))
+            using (MemoryStream png = new MemoryStream())
+            {
+                using (Graphics canvas = Graphics.FromImage(screen))
+                    canvas.Clear(Color.DimGray);
+                screen.Save(png, ImageFormat.Png);
+                frame = png.ToArray();
+            }
+            PMPlayerManaged.Post(delegate () { From.m_DataService.Deliver(ticket, frame); });
+            return Reply(PMPlayerError.kPMSError_NoError);
         }
 
         /// <summary>
@@ -201,6 +267,11 @@ namespace IxroVo
             switch (JobName)
             {
                 case "NS_CMD_Transfer":
+                    // Another client's presentation is replaced only when the start asks to overwrite.
+                    if (m_PresentingJoiners.Count > 0 && !(InData.ContainsKey("Overwrite") && (bool)InData["Overwrite"]))
+                        return Reply(PMPlayerError.kPMSError_PeerNotAccept_FeatureExist);
+                    foreach (string presenter in new List<string>(m_PresentingJoiners))
+                        RunOtherJoinerJob("NSS_CMD_StopFeature", presenter, featureName);
                     session.m_FeatureHandle = ++m_LastFeatureHandle;
                     state = 1002;
                     break;

@@ -501,6 +501,12 @@ namespace DraveRia
 
             SetPwdWindow = new SetAdmPwd();
 
+            m_ScreenMirror = new NSSModel.NSSScreenMirror();
+            SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEvents_DisplaySettingsChanged);
+
+            MainPanel = new PanelForm(m_ScreenMirror);
+            m_AdmControlPanel = new AdminControlPanel(m_ScreenMirror);
+
             if (bSelfTestSelection == true)
             {
                 bool exist = CheckProcessExist();
@@ -542,11 +548,6 @@ namespace DraveRia
                 }
             }
 
-            m_ScreenMirror = new NSSModel.NSSScreenMirror();
-            SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEvents_DisplaySettingsChanged);
-
-            MainPanel = new PanelForm(m_ScreenMirror);
-            m_AdmControlPanel = new AdminControlPanel(m_ScreenMirror);
         }
         private void StartAP()
         {

@@ -13,11 +13,7 @@ using System.IO;
 
 using IxroVo;
 using NSSModel;
-using NSSPackage;
 
-using KWorld;
-using LcdCtrl;
-using libHid;
 
 using System.Management;
 
@@ -31,6 +27,120 @@ namespace DraveRia
     public partial class PanelForm : Window
     {
         #region Construction
+        private NSSServer m_Server;
+        private AppSetting m_Setting;
+        private NSSScreenMirror m_ScreenMirror;
+        private FeatureState m_CurrentFeatureState = FeatureState.kNSSServer_FeatureState_None;
+        private PanelSceneController m_CurrentSceneController;
+        private PanelSceneController m_ConferenceJoinerSceneController;
+
+        private bool isAllowConfCtrl = true;
+        private bool isAllowExtendMode = true;
+        private bool isDefaultWebPage = false;
+        private bool isNewUI = false;
+        private bool isMute = false;
+        private int Volume_num = 0;
+        private int ContrlPanel = (int)EnumContrlPanel.BasicControlPanel;
+
+        // Start options: replace what another client presents, and broadcast to other receivers.
+        private bool m_bOverwrite = false;
+        private bool m_bBCasExtransmit = false;
+
+        private AboutForm af = null;
+        private AdvancedOptions formAdvOpt = null;
+        private AdmAuthWinInSettings AuthWin = null;
+        private Process AnnotatorProcess = null;
+
+        /// <summary>
+        /// The main panel of a session with the mirror it controls. The switches NewUI and
+        /// DefaultWebPage come from Functions.ini; the settings are saved when it closes.
+        /// </summary>
+        public PanelForm(NSSScreenMirror ScreenMirror)
+        {
+            InitializeComponent();
+            m_Server = NSSServer.GetDefaultNSSServer();
+            m_Setting = AppSetting.GetDefaultSetting();
+
+            TalviVel.GetIniFile iniFile = new TalviVel.GetIniFile(InitWindow.UiFolder + "\\Functions.ini");
+            isNewUI = Convert.ToBoolean(iniFile.GetIntValue("PanelForm", "NewUI", 0));
+            isDefaultWebPage = Convert.ToBoolean(iniFile.GetIntValue("PanelForm", "DefaultWebPage", 0));
+            iniFile.Dispose();
+
+            m_CurrentSceneController = new PanelSceneController(this, false);
+            m_ConferenceJoinerSceneController = new PanelSceneController(this, true);
+
+            ControlFeature(ScreenMirror);
+            RestoreSetting();
+            MenuConfPanelSwitch();
+
+            m_Server.FeatureStatusChanged += new FeatureStatusChangedEventHandler(m_Server_FeatureStatusChanged);
+            m_Server.ControlModeChanged += new NSSServer.ControlModeChangedEventHandler(m_Server_ControlModeChanged);
+            m_Server.JoinersChanged += new NSSServer.JoinersChangedEventHandler(m_Server_JoinersChanged);
+            m_Server.StartFeatureRequest += new NSSServer.StartFeatureRequestEventHandler(m_Server_StartFeatureRequest);
+
+            CommandManagerManaged commandManager = m_Server.GetPMSystem().m_PMPlayer.GetCommandManager();
+            commandManager.AddCommandHandler("NS_CMD_Pause", OnSuspendFromRC);
+            commandManager.AddCommandHandler("NS_CMD_Stop", OnStopFromRC);
+
+            this.Closed += delegate (object sender, EventArgs e) { SaveSetting(); };
+        }
+
+        /// <summary>
+        /// The Win+P hook stands while the mirror runs, so the display switcher cannot pull the
+        /// screen away from the receiver.
+        /// </summary>
+        private void m_Server_FeatureStatusChanged(object Sender, int oldValue, int newValue)
+        {
+            m_CurrentFeatureState = (FeatureState)newValue;
+            m_CurrentSceneController.ChangeScene(newValue);
+            if (m_CurrentFeatureState == FeatureState.kNSSServer_FeatureState_Running)
+                KeyHook(true);
+            else if (m_CurrentFeatureState == FeatureState.kNSSServer_FeatureState_None)
+                KeyHook(false);
+        }
+
+        /// <summary>
+        /// While another client moderates, the conference-joiner scene keeps play and stop inactive.
+        /// </summary>
+        private void m_Server_ControlModeChanged(object Sender, int oldValue, int newValue)
+        {
+            m_CurrentSceneController.TakeRest();
+            if (newValue == 1 && !m_Server.isAdm)
+                m_CurrentSceneController = m_ConferenceJoinerSceneController;
+            else
+                m_CurrentSceneController = new PanelSceneController(this, false);
+            if (IsVisible)
+            {
+                m_CurrentSceneController.Engage();
+                m_CurrentSceneController.ChangeScene(m_Server.FeatureStatus);
+            }
+            m_Server_JoinersChanged(Sender, 0, null);
+        }
+
+        /// <summary>
+        /// Lists the joiners while this client moderates. The box's changes come on the engine's
+        /// thread, which must not wait for the GUI thread.
+        /// </summary>
+        private void m_Server_JoinersChanged(object Sender, int State, Dictionary<string, object> changeList)
+        {
+            List<string> joinerIDs = new List<string>(m_Server.Joiners.Keys);
+            Dispatcher.BeginInvoke(new Action(delegate ()
+            {
+                AttendeeList.Items.Clear();
+                foreach (string joinerID in joinerIDs)
+                    AttendeeList.Items.Add(joinerID);
+            }));
+        }
+
+        /// <summary>
+        /// The box asks for the mirror to play.
+        /// </summary>
+        private void m_Server_StartFeatureRequest(object Sender, UInt32 FeatureID)
+        {
+            if (m_CurrentFeatureState != FeatureState.kNSSServer_FeatureState_Running)
+                ExecutePlay();
+        }
+
         /// <summary>
         /// Runs each time the panel is shown or hidden. Hidden, and on servers at version 1.3 or
         /// later also minimized, it only rests the scene controller and skips the refresh.
@@ -369,6 +479,48 @@ namespace DraveRia
             CheckMonitors();
         }
 
+        /// <summary>
+        /// Mirroring the second display needs a second screen.
+        /// </summary>
+        private void CheckMonitors()
+        {
+            MirrorExtendDisplay.IsEnabled = System.Windows.Forms.Screen.AllScreens.Length > 1;
+        }
+
+        private void StartMirror()
+        {
+            Dictionary<string, object> options = new Dictionary<string, object>();
+            options["Overwrite"] = m_bOverwrite;
+            options["Broadcast"] = m_bBCasExtransmit;
+            m_Server.StartFeature(m_ScreenMirror, options);
+        }
+
+        private void SuspendMirror()
+        {
+            m_Server.SuspendFeature(m_ScreenMirror);
+        }
+
+        private void ResumeMirror()
+        {
+            m_Server.ResumeFeature(m_ScreenMirror);
+        }
+
+        private void StopMirror()
+        {
+            m_Server.StopFeature(m_ScreenMirror);
+        }
+
+        /// <summary>
+        /// The dongle's LED shows whether this PC presents.
+        /// </summary>
+        private void RefreshLed()
+        {
+            if (m_CurrentFeatureState == FeatureState.kNSSServer_FeatureState_Running)
+                DongleControl.SetDongleLed(m_Setting.m_erRole, Utility.eLedAction.LED_RING_ON);
+            else
+                DongleControl.SetDongleLed(m_Setting.m_erRole, Utility.eLedAction.LED_OFF);
+        }
+
 
         #endregion
 
@@ -399,7 +551,7 @@ namespace DraveRia
 
         #region Play/Pause System Operations
 
-        private void imPlay_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        internal void imPlay_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             m_bOverwrite = true;
             ExecutePlay();
@@ -435,7 +587,7 @@ namespace DraveRia
         #endregion
 
         #region Stop System Operations
-        private void imStop_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        internal void imStop_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Stop only applies to a running or suspended share.
             if (m_CurrentFeatureState != FeatureState.kNSSServer_FeatureState_Running &&
@@ -521,7 +673,7 @@ namespace DraveRia
             string iniPath = InitWindow.UiFolder + "\\Functions.ini";
             if (!File.Exists(iniPath))
                 return;
-            KWorld.GetIniFile strObj = new KWorld.GetIniFile(iniPath);
+            TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
             string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
             string ANNOTATOR_UNAVAILABLE_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_UNAVAILABLE_WARNING", "ANNOTATOR_UNAVAILABLE_WARNING"), "PanelForm", "Annotator.exe is not available");
@@ -655,7 +807,7 @@ namespace DraveRia
                 string iniPath = InitWindow.UiFolder + "\\Functions.ini";
                 if (!File.Exists(iniPath))
                     return;
-                KWorld.GetIniFile strObj = new KWorld.GetIniFile(iniPath);
+                TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
                 string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
                 string SOFTWARE_UPDATE_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_SOFTWARE_UPDATE_WARNING", "SOFTWARE_UPDATE_WARNING"), "PanelForm", "No software update setting!");
@@ -721,6 +873,58 @@ namespace DraveRia
             BelongingsRecordManaged currentRecord = null;
             currentRecord = m_Server.GetCurrentLoginRecord();
             Process.Start("http://" + currentRecord.m_Address + "/remote/AirView.html");
+        }
+
+        /// <summary>
+        /// Mirror the main or the second display, or extend to a virtual display; the virtual
+        /// display of an earlier choice is detached first.
+        /// </summary>
+        private void MenuDisplay_Click(object sender, RoutedEventArgs e)
+        {
+            String lastDeviceName = "";
+            UInt32 lastTargetID = 0;
+            if (AppSetting.LoadLastAttachedDisplay(ref lastDeviceName, ref lastTargetID))
+            {
+                ExtendedDisplayControllerManaged.DeattachExtendedDisplay(lastDeviceName, lastTargetID);
+                AppSetting.SaveAttachedDisplay("", 0);
+            }
+            m_ScreenMirror.CurrentMode = NSSScreenMirror.MirrorMode.kSM_MirrorMode;
+            m_Setting.MirrorMode = 0;
+            m_Setting.MirrorDisplay = (sender == MirrorExtendDisplay) ? 1 : 0;
+            m_ScreenMirror.CurrentDisplayID = (sender == MirrorExtendDisplay) ? NSSScreenMirror.DisplayID.kSM_SecondDisplay : NSSScreenMirror.DisplayID.kSM_MainDisplay;
+
+            if (sender == MenuExtend && isAllowExtendMode)
+            {
+                ExtendedDisplayControllerManaged extendController = ExtendedDisplayControllerManaged.defaultExtendedDisplayController();
+                if (extendController.AttachExtendedDisplay() == false)
+                {
+                    System.Windows.MessageBox.Show("Create virtual display failed", "Error");
+                    return;
+                }
+                AppSetting.SaveAttachedDisplay(extendController.AttachedDeviceName, extendController.AttachedTargetID);
+                m_Setting.MirrorMode = 1;
+                m_ScreenMirror.CurrentMode = NSSScreenMirror.MirrorMode.kSM_ExtendedMode;
+                m_ScreenMirror.ExtendedDisplayName = extendController.AttachedDeviceName;
+            }
+        }
+
+        /// <summary>
+        /// The item's Tag is the receiver's resolution index, 1 to 15.
+        /// </summary>
+        private void MenuResolution_Click(object sender, RoutedEventArgs e)
+        {
+            m_Setting.ResolutionIndex = Convert.ToInt32(((MenuItem)sender).Tag);
+            SendRTD1185Res(m_Setting.ResolutionIndex);
+        }
+
+        /// <summary>
+        /// The item's Tag is the ratio code; choosing one turns auto ratio off.
+        /// </summary>
+        private void MenuRatio_Click(object sender, RoutedEventArgs e)
+        {
+            m_Setting.AutoRatio = false;
+            m_Setting.AspectRatio = Convert.ToInt32(((MenuItem)sender).Tag);
+            setAspectRatio(m_Setting.AspectRatio);
         }
         #endregion
 
@@ -804,7 +1008,7 @@ namespace DraveRia
             if (!File.Exists(iniPath))
                 return;
 
-            KWorld.GetIniFile strObj = new KWorld.GetIniFile(iniPath);
+            TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
             string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
             string CHANGE_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_CHANGE_ADMIN_PASSWORD_WARNING", "CHANGE_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to change admin password?");
@@ -835,7 +1039,7 @@ namespace DraveRia
             if (!File.Exists(iniPath))
                 return;
 
-            KWorld.GetIniFile strObj = new KWorld.GetIniFile(iniPath);
+            TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
             string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
             string RESET_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_RESET_ADMIN_PASSWORD_WARNING", "RESET_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to reset admin password?");

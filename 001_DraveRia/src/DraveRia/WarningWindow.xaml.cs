@@ -14,8 +14,6 @@ using System.Windows.Media.Animation;
 using System.Security;
 using System.Runtime.InteropServices;
 using NSSModel;
-using NSSPluginInterface;
-using ProtoType;
 
 namespace DraveRia
 {

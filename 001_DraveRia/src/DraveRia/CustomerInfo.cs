@@ -1,0 +1,7 @@
+namespace DraveRia
+{
+    public class CustomerInfo
+    {
+        public static string m_NssProductionName = "DraveRia";
+    }
+}
