@@ -64,6 +64,31 @@ namespace DraveRia.Tests
         }
 
         [Fact]
+        public void StartThatTheBoxRefusesPutsTheStatusBack()
+        {
+            LogIn();
+            m_Box.Join("OtherPC");
+            m_Server.EnableConferenceControl("admin", "");
+            NSSJoiner other = (NSSJoiner)m_Server.Joiners["OtherPC"];
+            BlockingCollection<int> otherStates = new BlockingCollection<int>();
+            other.FeatureStatusChanged += delegate (object sender, int oldValue, int newValue) { otherStates.Add(newValue); };
+            m_Server.StartJoinerFeature(other, new NSSScreenMirror());
+            Assert.Equal(1, Take(otherStates));
+            Assert.Equal(2, Take(otherStates));
+            NSSScreenMirror mirror = new NSSScreenMirror();
+
+            int refused = m_Server.StartFeature(mirror, new Dictionary<string, object> { { "Overwrite", false } });
+            Assert.Equal(-(int)PMPlayerError.kPMSError_PeerNotAccept_FeatureExist, refused);
+            Assert.Equal(5, m_Server.FeatureStatus);
+            Assert.Null(m_Server.CurrentFeature);
+            Assert.Null(mirror.m_nSSServer);
+
+            Assert.Equal(0, m_Server.StartFeature(mirror, new Dictionary<string, object> { { "Overwrite", true } }));
+            Assert.Equal(5, Take(otherStates));
+            Assert.Equal("kFeatureTypeDesktopFlag 1002", Take(m_Gui.FeatureStates));
+        }
+
+        [Fact]
         public void SuspendResumeAndStopSendTheirJobsForTheRunningFeature()
         {
             LogIn();

@@ -1,0 +1,71 @@
+using System;
+using Microsoft.Win32;
+using Xunit;
+
+namespace DraveRia.Tests
+{
+    /// <summary>
+    /// AppSetting against a registry key of its own for each test.
+    /// </summary>
+    public class AppSettingTests : IDisposable
+    {
+        private readonly string m_Key = @"Software\DraveRia.Tests\" + Guid.NewGuid().ToString("N");
+        private readonly RegistryKey m_Registry;
+
+        public AppSettingTests()
+        {
+            m_Registry = Registry.CurrentUser.CreateSubKey(m_Key);
+        }
+
+        public void Dispose()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(m_Key);
+        }
+
+        [Fact]
+        public void AutoSaveStoresTheOptionsAndOffDeletesThemButKeepsAutoSave()
+        {
+            AppSetting setting = new AppSetting(m_Key);
+            setting.AutoSave = true;
+            setting.MirrorMode = 1;
+            setting.AspectRatio = 3;
+            setting.m_iFPSConstraint = 20;
+            setting.m_FileShareRootPath = @"C:\Share";
+
+            Assert.True(AppSetting.SaveSetting(setting));
+            Assert.Equal("True", m_Registry.GetValue("ExtendMode"));
+            Assert.Null(m_Registry.GetValue("MirrorMain"));
+            Assert.Equal(3, m_Registry.GetValue("AspectRatio"));
+            Assert.Equal(20, m_Registry.GetValue("FPSConstraint"));
+            Assert.Equal(@"C:\Share", m_Registry.GetValue("FileShareRootPath"));
+            Assert.Equal("True", m_Registry.GetValue("AutoSave"));
+
+            setting.AutoSave = false;
+            Assert.True(AppSetting.SaveSetting(setting));
+            Assert.Null(m_Registry.GetValue("ExtendMode"));
+            Assert.Null(m_Registry.GetValue("AspectRatio"));
+            Assert.Null(m_Registry.GetValue("FPSConstraint"));
+            Assert.Null(m_Registry.GetValue("FileShareRootPath"));
+            Assert.Equal("False", m_Registry.GetValue("AutoSave"));
+        }
+
+        [Fact]
+        public void AttachedVirtualDisplayIsKeptUntilAnEmptyNameClearsIt()
+        {
+            AppSetting.GetDefaultSetting().RegistryKey = m_Key;
+            string deviceName = "";
+            uint targetID = 7;
+            Assert.False(AppSetting.LoadLastAttachedDisplay(ref deviceName, ref targetID));
+            Assert.Equal(7u, targetID);
+
+            Assert.True(AppSetting.SaveAttachedDisplay(@"\\.\DISPLAY_VIRTUAL1", 1));
+            Assert.True(AppSetting.LoadLastAttachedDisplay(ref deviceName, ref targetID));
+            Assert.Equal(@"\\.\DISPLAY_VIRTUAL1", deviceName);
+            Assert.Equal(1u, targetID);
+
+            Assert.True(AppSetting.SaveAttachedDisplay("", 0));
+            Assert.False(AppSetting.LoadLastAttachedDisplay(ref deviceName, ref targetID));
+            Assert.Empty(m_Registry.GetValueNames());
+        }
+    }
+}
