@@ -93,6 +93,17 @@ namespace DraveRia.Tests
             Assert.Equal(5, Take(states));
             Assert.Null(other.CurrentFeature);
 
+            FeatureStatusChangedEventHandler refuse = delegate (object sender, int oldValue, int newValue)
+            {
+                if (newValue == 1)
+                    m_Server.CancelOperation(-5);
+            };
+            other.FeatureStatusChanged += refuse;
+            Assert.Equal(-5, m_Server.StartJoinerFeature(other, new NSSScreenMirror()));
+            Assert.Equal(5, other.FeatureStatus);
+            Assert.Null(other.CurrentFeature);
+            other.FeatureStatusChanged -= refuse;
+
             m_Server.DisableConferenceControl();
             Assert.Equal(-1, m_Server.StartJoinerFeature(other, new NSSScreenMirror()));
         }

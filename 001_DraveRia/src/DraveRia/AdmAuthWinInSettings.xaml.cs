@@ -61,5 +61,14 @@ namespace DraveRia
             Hide();
             InitWindow.MainPanel.Show();
         }
+
+        /// <summary>
+        /// The window is kept for the next time: closing it is Cancel.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            btnCancel_Click(sender, null);
+        }
     }
 }

@@ -110,5 +110,14 @@ namespace DraveRia
             Hide();
             InitWindow.MainPanel.ConfCtrl_Click(sender, e);
         }
+
+        /// <summary>
+        /// The window is kept for the next time: closing it is leaving moderator control.
+        /// </summary>
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            btnLeave_Click(sender, null);
+        }
     }
 }
