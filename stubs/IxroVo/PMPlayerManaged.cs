@@ -90,7 +90,7 @@ namespace IxroVo
         /// </summary>
         public PMPlayerError Connect(BelongingsRecordManaged Record, string ServiceName, ref PMPBCManaged PBC)
         {
-            if (!Record.m_bValid || Record.m_Address != m_Box.Address)
+            if (Record.m_Address != m_Box.Address)
                 return PMPlayerError.kPMSError_PeerUnreachable;
             PBC = new PMPBCManaged(m_Box, Record.m_OwnerID);
             m_Box.Join(PBC);
