@@ -26,6 +26,7 @@ namespace DraveRia
                 return result;
             }
             Hide();
+            Close();
             if (result == 1)
             {
                 InitWindow.SetPwdWindow.Left = SystemParameters.PrimaryScreenWidth / 2 - InitWindow.SetPwdWindow.Width / 2;
@@ -59,16 +60,17 @@ namespace DraveRia
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             Hide();
+            Close();
             InitWindow.MainPanel.Show();
         }
 
         /// <summary>
-        /// The window is kept for the next time: closing it is Cancel.
+        /// The panel makes a new one on each click: closing it while it is shown is Cancel.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            e.Cancel = true;
-            btnCancel_Click(sender, null);
+            if (IsVisible)
+                InitWindow.MainPanel.Show();
         }
     }
 }

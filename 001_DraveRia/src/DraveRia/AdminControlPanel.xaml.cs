@@ -91,17 +91,34 @@ namespace DraveRia
                 m_Previewer = previewer;
         }
 
+        /// <summary>
+        /// This PC's own entry, whose status the box does not report to its joiner entry.
+        /// </summary>
+        private static bool IsThisPC(NSSJoiner Joiner)
+        {
+            return Joiner.JoinerID == AppSetting.GetDefaultSetting().JoinerID;
+        }
+
+        /// <summary>
+        /// This PC's own entry starts the mirror through the panel, only while it is not running.
+        /// </summary>
         private void btnStartJoiner_Click(object sender, RoutedEventArgs e)
         {
             NSSJoiner joiner = SelectedJoiner();
-            if (joiner != null)
+            if (joiner == null)
+                return;
+            if (!IsThisPC(joiner))
                 m_Server.StartJoinerFeature(joiner, new NSSFeature(m_ScreenMirror.m_FeatureID));
+            else if (m_Server.FeatureStatus == (int)FeatureState.kNSSServer_FeatureState_None)
+                imPlay_MouseLeftButtonDown(sender, null);
         }
 
         private void btnStopJoiner_Click(object sender, RoutedEventArgs e)
         {
             NSSJoiner joiner = SelectedJoiner();
-            if (joiner != null && joiner.CurrentFeature != null)
+            if (joiner != null && IsThisPC(joiner))
+                imStop_MouseLeftButtonDown(sender, null);
+            else if (joiner != null && joiner.CurrentFeature != null)
                 m_Server.StopJoinerFeature(joiner, joiner.CurrentFeature);
         }
 
@@ -112,10 +129,13 @@ namespace DraveRia
         }
 
         /// <summary>
-        /// The window is kept for the next time: closing it is leaving moderator control.
+        /// The window is kept for the next time: closing it while it is shown is leaving moderator
+        /// control.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (!IsVisible)
+                return;
             e.Cancel = true;
             btnLeave_Click(sender, null);
         }

@@ -9,9 +9,17 @@ namespace DraveRia
     /// </summary>
     public partial class DiagConfirmation : Window
     {
+        /// <summary>
+        /// Closing it without a choice ends the program.
+        /// </summary>
         public DiagConfirmation()
         {
             InitializeComponent();
+            Closed += delegate (object sender, System.EventArgs e)
+            {
+                if (DialogResult != true)
+                    Application.Current.Shutdown();
+            };
         }
 
         private void KeepChoice()
@@ -23,17 +31,19 @@ namespace DraveRia
                 settingKey.SetValue("DontShowAgain", "YES");
         }
 
+        /// <summary>
+        /// The self test plays through the panel, so the receiver list is shown as for Continue.
+        /// </summary>
         private void btnSelfTest_Click(object sender, RoutedEventArgs e)
         {
-            KeepChoice();
-            Close();
+            btnContinue_Click(sender, e);
             InitWindow.GetSelfTester();
         }
 
         private void btnContinue_Click(object sender, RoutedEventArgs e)
         {
             KeepChoice();
-            Close();
+            DialogResult = true;
             InitWindow.SetupWindowSF = new SetupWindow();
             InitWindow.SetupWindowSF.Show();
         }

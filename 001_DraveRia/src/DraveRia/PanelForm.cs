@@ -53,7 +53,8 @@ namespace DraveRia
 
         /// <summary>
         /// The main panel of a session with the mirror it controls. The switches NewUI and
-        /// DefaultWebPage come from Functions.ini; the settings are saved when it closes.
+        /// DefaultWebPage come from Functions.ini; the settings are saved when it closes, and
+        /// closing it ends the program.
         /// </summary>
         public PanelForm(NSSScreenMirror ScreenMirror)
         {
@@ -82,7 +83,11 @@ namespace DraveRia
             commandManager.AddCommandHandler("NS_CMD_Pause", OnSuspendFromRC);
             commandManager.AddCommandHandler("NS_CMD_Stop", OnStopFromRC);
 
-            this.Closed += delegate (object sender, EventArgs e) { SaveSetting(); };
+            this.Closed += delegate (object sender, EventArgs e)
+            {
+                SaveSetting();
+                System.Windows.Application.Current.Shutdown();
+            };
         }
 
         /// <summary>
@@ -191,33 +196,7 @@ namespace DraveRia
                 initRatio();
             }
         
-            // MirrorMode 1 means extend mode. The menu item in red marks the active choice, and in
-            // extend mode the second-display mirror entry is hidden.
-            if (m_Setting.MirrorMode == 1)
-            { 
-		        MenuExtend.Foreground = new SolidColorBrush(Colors.Red);
-		        MenuMirror.Foreground = new SolidColorBrush(Colors.Black);
-                MirrorMainDisplay.Foreground = new SolidColorBrush(Colors.Black);
-                MirrorExtendDisplay.Foreground = new SolidColorBrush(Colors.Black);
-	            // Hide "Mirror Displays", Force "Extend" Mode
-                MirrorExtendDisplay.Visibility = Visibility.Collapsed;
-            }
-            else 
-            {
-                MenuExtend.Foreground = new SolidColorBrush(Colors.Black);
-		        MenuMirror.Foreground = new SolidColorBrush(Colors.Red);
-
-                if (m_Setting.MirrorDisplay == 0)
-                { 
-                    MirrorMainDisplay.Foreground = new SolidColorBrush(Colors.Red);
-                    MirrorExtendDisplay.Foreground = new SolidColorBrush(Colors.Black);
-                }
-                else
-                { 
-                    MirrorMainDisplay.Foreground = new SolidColorBrush(Colors.Black);
-                    MirrorExtendDisplay.Foreground = new SolidColorBrush(Colors.Red);
-                }
-            }
+            ShowDisplayMarks();
 
             // This only ever turns conference control off here; it is not turned back on when the
             // server flag clears.
@@ -232,6 +211,38 @@ namespace DraveRia
             m_CurrentSceneController.ChangeScene(m_Server.FeatureStatus);
         }
         #endregion
+
+        private void ShowDisplayMarks()
+        {
+            // MirrorMode 1 means extend mode. The menu item in red marks the active choice, and in
+            // extend mode the second-display mirror entry is hidden.
+            if (m_Setting.MirrorMode == 1)
+            { 
+		        MenuExtend.Foreground = new SolidColorBrush(Colors.Red);
+		        MenuMirror.Foreground = new SolidColorBrush(Colors.Black);
+                MirrorMainDisplay.Foreground = new SolidColorBrush(Colors.Black);
+                MirrorExtendDisplay.Foreground = new SolidColorBrush(Colors.Black);
+	            // Hide "Mirror Displays", Force "Extend" Mode
+                MirrorExtendDisplay.Visibility = Visibility.Collapsed;
+            }
+            else 
+            {
+                MirrorExtendDisplay.Visibility = Visibility.Visible;
+                MenuExtend.Foreground = new SolidColorBrush(Colors.Black);
+		        MenuMirror.Foreground = new SolidColorBrush(Colors.Red);
+
+                if (m_Setting.MirrorDisplay == 0)
+                { 
+                    MirrorMainDisplay.Foreground = new SolidColorBrush(Colors.Red);
+                    MirrorExtendDisplay.Foreground = new SolidColorBrush(Colors.Black);
+                }
+                else
+                { 
+                    MirrorMainDisplay.Foreground = new SolidColorBrush(Colors.Black);
+                    MirrorExtendDisplay.Foreground = new SolidColorBrush(Colors.Red);
+                }
+            }
+        }
 
         #region Scene Transform Implementations
         //control Mirror Window Moving
@@ -898,6 +909,7 @@ namespace DraveRia
                 ExtendedDisplayControllerManaged extendController = ExtendedDisplayControllerManaged.defaultExtendedDisplayController();
                 if (extendController.AttachExtendedDisplay() == false)
                 {
+                    ShowDisplayMarks();
                     System.Windows.MessageBox.Show("Create virtual display failed", "Error");
                     return;
                 }
@@ -906,6 +918,7 @@ namespace DraveRia
                 m_ScreenMirror.CurrentMode = NSSScreenMirror.MirrorMode.kSM_ExtendedMode;
                 m_ScreenMirror.ExtendedDisplayName = extendController.AttachedDeviceName;
             }
+            ShowDisplayMarks();
         }
 
         /// <summary>

@@ -12,7 +12,8 @@ namespace DraveRia
     /// Lists in a window's list the receivers that PMSystem's scan reports, and logs in to one of
     /// them: the window hides and the main panel plays, or WarningWindow tells of the failure.
     /// With auto login, the first receiver reported within InitWindow.m_bWaitingTime seconds is
-    /// logged in to with the default login code.
+    /// logged in to with the default login code. Closing the window before a login ends the
+    /// program.
     /// </summary>
     public class ReceiverLogin
     {
@@ -24,6 +25,7 @@ namespace DraveRia
         {
             m_Window = LoginWindow;
             m_Receivers = Receivers;
+            m_Window.Closed += delegate (object sender, EventArgs e) { Application.Current.Shutdown(); };
             NotificationManagerManaged.defaultNotificationManager().AddNotification("PM_Notification_Belongings_Scan_Status", OnReceiverFound);
             if (bAutoLogin)
             {

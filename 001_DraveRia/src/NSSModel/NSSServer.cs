@@ -1135,7 +1135,7 @@ namespace NSSModel
                 return;
 
             System.Windows.Application.Current.Dispatcher.Invoke(
-                        new SetModeContextInGUIThread(execSetModeContextInGUIThread), 0, false
+                        new SetModeContextInGUIThread(execSetModeContextInGUIThread), new object[] { 0, false }
                 );
         }
 
