@@ -1,6 +1,6 @@
 // Stand-in for the native engine's data service (IxroVo), which carries data such as a joiner's
 // screen preview from the receiver to this client. It delivers to the registered receivers, on
-// the engine's thread, as data events of at most 32768 bytes.
+// its data channel's own thread, as data events of at most 32768 bytes.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -11,6 +11,7 @@ namespace IxroVo
     {
         private const int kMaxEventData = 32768;
         private List<PMDataEventHandler> m_Receivers = new List<PMDataEventHandler>();
+        private WorkerThread m_DataChannel = new WorkerThread("IxroVo data channel");
 
         /// <summary>
         /// Answers the receiver's ticket, from 1 up.
@@ -38,9 +39,12 @@ namespace IxroVo
             PMDataEventHandler receiver;
             lock (m_Receivers)
                 receiver = m_Receivers[(int)Ticket - 1];
-            DeliverEvent(receiver, Ticket, BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder((long)Data.Length)), 0, 8);
-            for (int offset = 0; offset < Data.Length; offset += kMaxEventData)
-                DeliverEvent(receiver, Ticket, Data, offset, Math.Min(kMaxEventData, Data.Length - offset));
+            m_DataChannel.Post(delegate ()
+            {
+                DeliverEvent(receiver, Ticket, BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder((long)Data.Length)), 0, 8);
+                for (int offset = 0; offset < Data.Length; offset += kMaxEventData)
+                    DeliverEvent(receiver, Ticket, Data, offset, Math.Min(kMaxEventData, Data.Length - offset));
+            });
         }
 
         private static void DeliverEvent(PMDataEventHandler Receiver, uint Ticket, byte[] Data, int Offset, int Length)

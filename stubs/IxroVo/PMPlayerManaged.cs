@@ -1,16 +1,13 @@
 // Stand-in for the native streaming engine's player (IxroVo), which cannot be had here. It reaches
 // one simulated receiver box (ReceiverBox) and calls back from its own thread, as the engine does.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Threading;
 
 namespace IxroVo
 {
     public class PMPlayerManaged
     {
-        private static BlockingCollection<Action> g_EngineQueue = new BlockingCollection<Action>();
-        private static Thread g_EngineThread = null;
+        private static WorkerThread g_EngineThread = new WorkerThread("IxroVo engine");
 
         private CommandManagerManaged m_CommandManager = new CommandManagerManaged();
         private ReceiverBox m_Box;
@@ -34,32 +31,7 @@ namespace IxroVo
         /// </summary>
         internal static void Post(Action Work)
         {
-            lock (g_EngineQueue)
-            {
-                if (g_EngineThread == null)
-                {
-                    g_EngineThread = new Thread(RunEngine);
-                    g_EngineThread.IsBackground = true;
-                    g_EngineThread.Name = "IxroVo engine";
-                    g_EngineThread.Start();
-                }
-            }
-            g_EngineQueue.Add(Work);
-        }
-
-        private static void RunEngine()
-        {
-            foreach (Action work in g_EngineQueue.GetConsumingEnumerable())
-            {
-                try
-                {
-                    work();
-                }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine("IxroVo engine: {0}", ex);
-                }
-            }
+            g_EngineThread.Post(Work);
         }
 
         public void SetHostName(string HostName)
@@ -86,12 +58,15 @@ namespace IxroVo
 
         /// <summary>
         /// Answers NON_BLOCK and hands out the session's controller when the record names the box's
-        /// address; the box then counts the record's owner among its joiners.
+        /// address and, where the box has a login code, carries it; the box then counts the
+        /// record's owner among its joiners.
         /// </summary>
         public PMPlayerError Connect(BelongingsRecordManaged Record, string ServiceName, ref PMPBCManaged PBC)
         {
             if (Record.m_Address != m_Box.Address)
                 return PMPlayerError.kPMSError_PeerUnreachable;
+            if (m_Box.LoginCode != null && Record.m_Password != m_Box.LoginCode)
+                return PMPlayerError.kPMSError_AuthenticationFailed;
             PBC = new PMPBCManaged(m_Box, Record.m_OwnerID);
             m_Box.Join(PBC);
             return PMPlayerError.NON_BLOCK;

@@ -1,7 +1,8 @@
 // Stand-in for the presentation receiver box on the LAN, which cannot be had here. It keeps the
 // state a box keeps (its joiners, the moderator and the moderator account, each session's feature)
 // and answers the engine stand-in's commands and jobs from that state, on the engine's thread.
-// Its address is the setting IXROVO_RECEIVER_ADDRESS (environment), 127.0.0.1 when unset.
+// Its address is the setting IXROVO_RECEIVER_ADDRESS (environment), 127.0.0.1 when unset; its
+// login code is IXROVO_RECEIVER_LOGIN_CODE, none asked for when unset.
 // A joiner's screen preview is a blank image of the size asked for.
 using System;
 using System.Collections.Generic;
@@ -49,6 +50,14 @@ namespace IxroVo
             get { return Environment.GetEnvironmentVariable("IXROVO_RECEIVER_ADDRESS") ?? "127.0.0.1"; }
         }
 
+        /// <summary>
+        /// The code a login must carry, null while the box asks for none.
+        /// </summary>
+        public string LoginCode
+        {
+            get { return Environment.GetEnvironmentVariable("IXROVO_RECEIVER_LOGIN_CODE"); }
+        }
+
         internal BelongingsRecordManaged MakeRecord(string OwnerID)
         {
             BelongingsRecordManaged record = new BelongingsRecordManaged();
@@ -75,6 +84,52 @@ namespace IxroVo
         public void Leave(string JoinerID)
         {
             PMPlayerManaged.Post(delegate () { RemoveJoiner(JoinerID); });
+        }
+
+        /// <summary>
+        /// Another client takes moderator control, refused while a moderator exists; the box's
+        /// clients are told with ChangeToConfCtrl.
+        /// </summary>
+        public void TakeModeratorControl(string JoinerID)
+        {
+            PMPlayerManaged.Post(delegate ()
+            {
+                if (ModeratorID != null)
+                    return;
+                ModeratorID = JoinerID;
+                m_CommandManager.Dispatch("ChangeToConfCtrl", new Dictionary<string, object>());
+            });
+        }
+
+        /// <summary>
+        /// The moderating client gives moderator control back; the box's clients are told with
+        /// ChangeToNormal.
+        /// </summary>
+        public void GiveBackModeratorControl(string JoinerID)
+        {
+            PMPlayerManaged.Post(delegate ()
+            {
+                if (ModeratorID != JoinerID)
+                    return;
+                ModeratorID = null;
+                m_CommandManager.Dispatch("ChangeToNormal", new Dictionary<string, object>());
+            });
+        }
+
+        /// <summary>
+        /// The box's remote control pauses what is presented.
+        /// </summary>
+        public void PauseFromRemoteControl()
+        {
+            PMPlayerManaged.Post(delegate () { m_CommandManager.Dispatch("NS_CMD_Pause", new Dictionary<string, object>()); });
+        }
+
+        /// <summary>
+        /// The box's remote control stops what is presented.
+        /// </summary>
+        public void StopFromRemoteControl()
+        {
+            PMPlayerManaged.Post(delegate () { m_CommandManager.Dispatch("NS_CMD_Stop", new Dictionary<string, object>()); });
         }
 
         internal void Join(PMPBCManaged Session)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -64,6 +65,26 @@ namespace DraveRia.Tests
             Assert.Equal(PMPlayerError.CANNOT_CONNECT, m_Server.Login(MakeRecord(1, 3)));
             Assert.Equal(PMPlayerError.CANNOT_CONNECT, m_Server.Relogin());
             Assert.Equal(0, m_Server.ConnectStatus);
+        }
+
+        [Fact]
+        public void BoxWithALoginCodeLogsInOnlyWithThatCode()
+        {
+            Environment.SetEnvironmentVariable("IXROVO_RECEIVER_LOGIN_CODE", "5678");
+            try
+            {
+                Assert.Equal(PMPlayerError.kPMSError_AuthenticationFailed, m_Server.Login(MakeRecord(1, 3)));
+                Assert.Equal(1, m_Server.ConnectStatus);
+
+                BelongingsRecordManaged record = MakeRecord(1, 3);
+                record.m_Password = "5678";
+                Assert.Equal(PMPlayerError.kPMSError_NoError, m_Server.Login(record));
+                Assert.Equal(0, m_Server.ConnectStatus);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("IXROVO_RECEIVER_LOGIN_CODE", null);
+            }
         }
 
         [Fact]
