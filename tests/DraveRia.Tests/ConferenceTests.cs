@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using IxroVo;
 using NSSModel;
 using Xunit;
 
@@ -36,6 +37,24 @@ namespace DraveRia.Tests
             Assert.False(m_Server.isAdm);
             Assert.Empty(m_Server.Joiners);
             Assert.Null(m_Box.ModeratorID);
+        }
+
+        [Fact]
+        public void JoinersComeAndGoWithoutAJoinersChangedHandler()
+        {
+            LogIn();
+            m_Server.EnableConferenceControl("admin", "");
+            // Handlers added after NSSServer's are called after it, when it has returned.
+            BlockingCollection<string> handled = new BlockingCollection<string>();
+            CommandManagerManaged commands = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
+            commands.AddCommandHandler("AddJoiner", delegate (Dictionary<string, object> InData, Dictionary<string, object> OutData) { handled.Add("0 " + InData["JoinerID"]); });
+            commands.AddCommandHandler("RemoveJoiner", delegate (Dictionary<string, object> InData, Dictionary<string, object> OutData) { handled.Add("1 " + InData["JoinerID"]); });
+
+            m_Box.Join("OtherPC");
+            Assert.Equal("0 OtherPC", Take(handled));
+            m_Box.Leave("OtherPC");
+            Assert.Equal("1 OtherPC", Take(handled));
+            Assert.False(m_Server.Joiners.ContainsKey("OtherPC"));
         }
 
         [Fact]
@@ -92,6 +111,16 @@ namespace DraveRia.Tests
             Assert.Equal(0, m_Server.StopJoinerFeature(other, other.CurrentFeature));
             Assert.Equal(5, Take(states));
             Assert.Null(other.CurrentFeature);
+
+            // Once the joiner's stop has returned, a cancel is this client's own again.
+            FeatureStatusChangedEventHandler cancelOwn = delegate (object sender, int oldValue, int newValue)
+            {
+                if (newValue == 1)
+                    m_Server.CancelOperation(-4);
+            };
+            m_Server.FeatureStatusChanged += cancelOwn;
+            Assert.Equal(-4, m_Server.StartFeature(new NSSScreenMirror()));
+            m_Server.FeatureStatusChanged -= cancelOwn;
 
             FeatureStatusChangedEventHandler refuse = delegate (object sender, int oldValue, int newValue)
             {

@@ -33,6 +33,13 @@ namespace DraveRia.Tests
             Assert.False(m_Server.isAdm);
             Assert.True(m_Server.isConferenceControlDisable);
             Assert.Equal(5, m_Server.FeatureStatus);
+
+            // The end of Logout (its handler needs WPF) is stood in for by its status; the next
+            // box allows moderator control.
+            m_Server.ConnectStatus = 1;
+            m_Box.ConferenceControlDisabled = false;
+            Assert.Equal(PMPlayerError.kPMSError_NoError, m_Server.Login(record));
+            Assert.False(m_Server.isConferenceControlDisable);
         }
 
         [Fact]

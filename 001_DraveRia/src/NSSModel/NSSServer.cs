@@ -503,6 +503,7 @@ namespace NSSModel
             // moderator flag. Older boxes are asked with a CheckAdminExist command, and
             // OnCheckAdminExistReturn sets the flag from the reply.
             m_bWorkingAdmExist = false;
+            m_isConferenceControlDisable = false;
             //For Admin exist or not
             CommandManagerManaged cm = player.GetCommandManager();
             if (record.IsVersionGreaterThan_EqualTo(1u, 2u))
@@ -959,9 +960,9 @@ namespace NSSModel
             if (m_WorkingJoiner == null)
                 return -1;
 
-            // m_WorkingJoiner is not cleared here, so CancelOperation keeps going to this joiner
-            // until another joiner call replaces it.
-            return m_WorkingJoiner.StopFeature(Feature);
+            int result = m_WorkingJoiner.StopFeature(Feature);
+            m_WorkingJoiner = null;
+            return result;
         }
 
         #endregion
@@ -1150,7 +1151,8 @@ namespace NSSModel
 
         private void execStartFeatureRequestInGUIThread(UInt32 FeatureID)
         {
-            df.Invoke(this, FeatureID);
+            if (df != null)
+                df.Invoke(this, FeatureID);
         }
 
         /// <summary>
@@ -1326,8 +1328,9 @@ namespace NSSModel
                 Console.WriteLine("Key = {0}, Value = {1}", pair.Key, pair.Value);
                 String id = pair.Value.ToString();
                 NSSJoiner joiner = new NSSJoiner(id, m_CSPBC, this);
-                if (!m_Joiners.ContainsKey(id))
-                    m_Joiners.Add(id, joiner);
+                if (m_Joiners.ContainsKey(id))
+                    continue;
+                m_Joiners.Add(id, joiner);
                 if (id == System.Net.Dns.GetHostName())
                     m_Self = joiner;
 
@@ -1348,6 +1351,7 @@ namespace NSSModel
                 if (pair.Key != "JoinerID") continue;
 
                 String id = pair.Value.ToString();
+                if (m_Joiners.ContainsKey(id)) continue;
                 NSSJoiner joiner = new NSSJoiner(id, m_CSPBC, this);
 
                 m_Joiners.Add(id, joiner);
@@ -1355,7 +1359,7 @@ namespace NSSModel
 
                 changedJoiners.Add(id, joiner);
             }
-            if (changedJoiners.Count > 0)
+            if ((changedJoiners.Count > 0) && (db != null))
                 db(this, 0, changedJoiners);
         }
 
@@ -1372,13 +1376,14 @@ namespace NSSModel
                 if (pair.Key != "JoinerID") continue;
 
                 String id = pair.Value.ToString();
+                if (!m_Joiners.ContainsKey(id)) continue;
                 NSSJoiner joiner = (NSSJoiner)m_Joiners[id];
 
                 changedJoiners.Add(id, joiner);
                 joiner.FeatureIncoming -= m_JoinerFeatureIncomingEventHandler;
                 m_Joiners.Remove(id);
             }
-            if (changedJoiners.Count > 0)
+            if ((changedJoiners.Count > 0) && (db != null))
                 db(this, 1, changedJoiners);
         }
 
