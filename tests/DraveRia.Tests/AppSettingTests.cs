@@ -10,11 +10,19 @@ namespace DraveRia.Tests
     public class AppSettingTests : IDisposable
     {
         private readonly string m_Key = @"Software\DraveRia.Tests\" + Guid.NewGuid().ToString("N");
-        private readonly RegistryKey m_Registry;
 
         public AppSettingTests()
         {
-            m_Registry = Registry.CurrentUser.CreateSubKey(m_Key);
+            Registry.CurrentUser.CreateSubKey(m_Key).Close();
+        }
+
+        /// <summary>
+        /// The key opened anew for each look: under Mono, closing one handle of a key, as
+        /// AppSetting does, ends every other handle of it.
+        /// </summary>
+        private RegistryKey Stored
+        {
+            get { return Registry.CurrentUser.OpenSubKey(m_Key); }
         }
 
         public void Dispose()
@@ -33,20 +41,20 @@ namespace DraveRia.Tests
             setting.m_FileShareRootPath = @"C:\Share";
 
             Assert.True(AppSetting.SaveSetting(setting));
-            Assert.Equal("True", m_Registry.GetValue("ExtendMode"));
-            Assert.Null(m_Registry.GetValue("MirrorMain"));
-            Assert.Equal(3, m_Registry.GetValue("AspectRatio"));
-            Assert.Equal(20, m_Registry.GetValue("FPSConstraint"));
-            Assert.Equal(@"C:\Share", m_Registry.GetValue("FileShareRootPath"));
-            Assert.Equal("True", m_Registry.GetValue("AutoSave"));
+            Assert.Equal("True", Stored.GetValue("ExtendMode"));
+            Assert.Null(Stored.GetValue("MirrorMain"));
+            Assert.Equal(3, Stored.GetValue("AspectRatio"));
+            Assert.Equal(20, Stored.GetValue("FPSConstraint"));
+            Assert.Equal(@"C:\Share", Stored.GetValue("FileShareRootPath"));
+            Assert.Equal("True", Stored.GetValue("AutoSave"));
 
             setting.AutoSave = false;
             Assert.True(AppSetting.SaveSetting(setting));
-            Assert.Null(m_Registry.GetValue("ExtendMode"));
-            Assert.Null(m_Registry.GetValue("AspectRatio"));
-            Assert.Null(m_Registry.GetValue("FPSConstraint"));
-            Assert.Null(m_Registry.GetValue("FileShareRootPath"));
-            Assert.Equal("False", m_Registry.GetValue("AutoSave"));
+            Assert.Null(Stored.GetValue("ExtendMode"));
+            Assert.Null(Stored.GetValue("AspectRatio"));
+            Assert.Null(Stored.GetValue("FPSConstraint"));
+            Assert.Null(Stored.GetValue("FileShareRootPath"));
+            Assert.Equal("False", Stored.GetValue("AutoSave"));
         }
 
         [Fact]
@@ -65,7 +73,7 @@ namespace DraveRia.Tests
 
             Assert.True(AppSetting.SaveAttachedDisplay("", 0));
             Assert.False(AppSetting.LoadLastAttachedDisplay(ref deviceName, ref targetID));
-            Assert.Empty(m_Registry.GetValueNames());
+            Assert.Empty(Stored.GetValueNames());
         }
     }
 }

@@ -171,6 +171,7 @@ namespace DraveRia
             Setting.AutoAdj = Convert.ToBoolean(GetIniFileInfo.GetIntValue("CustomerPreSet", "AutoAdjEnable", 0));
             Setting.m_bAutoScaleDown = Convert.ToBoolean(GetIniFileInfo.GetIntValue("CustomerPreSet", "AutoScaleDownEnable", 0));
             Setting.m_psSetting.bAutoPlay = Convert.ToBoolean(GetIniFileInfo.GetIntValue("CustomerPreSet", "AutoPlayEnable", 0));
+            GetIniFileInfo.Dispose();
 
             RegistryKey rk_Standard;
             // This overwrites whatever key was passed to the constructor, so after loading,
@@ -212,6 +213,7 @@ namespace DraveRia
                 rk_Standard.SetValue("AutoSave", Setting.m_bAutoSave);
                 if (rk_Standard.GetValue("Language") != null)
                     Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language"));
+                rk_Standard.Close();
                 return true;
             }
             else
@@ -222,7 +224,8 @@ namespace DraveRia
             // for everything else.
             if (!Setting.AutoSave)
             {
-                Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language"));
+                Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language", Setting.m_bLanCode));
+                rk_Standard.Close();
                 return true;
             }
 
@@ -249,7 +252,7 @@ namespace DraveRia
                 Setting.AutoAdj = Convert.ToBoolean(rk_Standard.GetValue("AutoAdj"));
             }
 
-            Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language"));
+            Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language", Setting.m_bLanCode));
 
             Setting.m_bDisableAero = Convert.ToBoolean(rk_Standard.GetValue("DisableAero"));
             Setting.m_bEnableHWEncoder = Convert.ToBoolean(rk_Standard.GetValue("EnableHWEncoder"));
@@ -287,6 +290,7 @@ namespace DraveRia
             {
                 Setting.m_bPowerPointPresentationMode = Convert.ToBoolean(rk_Standard.GetValue("PowerPointPresentationMode"));
             }
+            rk_Standard.Close();
             return true;
         }
 
@@ -379,6 +383,7 @@ namespace DraveRia
             
             // Written in both branches so LoadSetting can tell a saved "off" from a first run.
             rk.SetValue("AutoSave", Setting.AutoSave);
+            rk.Close();
             return true; 
         }
 
@@ -451,8 +456,12 @@ namespace DraveRia
             DeviceName = rk.GetValue("AttachedDisplay_DeviceName", "").ToString();
             // An empty stored device name counts as nothing saved, and TargetID is left unchanged.
             if (DeviceName == "")
+            {
+                rk.Close();
                 return false;
+            }
             TargetID = Convert.ToUInt32(rk.GetValue("AttachedDisplay_TargetID", 0));
+            rk.Close();
             return true;
         }
 
@@ -469,10 +478,12 @@ namespace DraveRia
                     rk.DeleteValue("AttachedDisplay_DeviceName");
                 if (rk.GetValueNames().Contains("AttachedDisplay_TargetID"))
                     rk.DeleteValue("AttachedDisplay_TargetID");
+                rk.Close();
                 return true;
             }
             rk.SetValue("AttachedDisplay_DeviceName", DeviceName);
             rk.SetValue("AttachedDisplay_TargetID", TargetID);
+            rk.Close();
             return true;
         }
 

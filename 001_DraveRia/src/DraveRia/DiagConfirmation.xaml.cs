@@ -28,7 +28,10 @@ namespace DraveRia
                 return;
             RegistryKey settingKey = Registry.CurrentUser.OpenSubKey(AppSetting.GetDefaultSetting().RegistryKey, true);
             if (settingKey != null)
+            {
                 settingKey.SetValue("DontShowAgain", "YES");
+                settingKey.Close();
+            }
         }
 
         /// <summary>

@@ -149,7 +149,10 @@ namespace DraveRia
                 if (bNoMultiInstance)
                 {
                     MutexSecurity mSec = new MutexSecurity();
-                    m = new Mutex(true, "DraveRia_MUX");
+                    // Another instance may have made it since the look above.
+                    m = new Mutex(true, "DraveRia_MUX", out bNoMultiInstance);
+                    if (!bNoMultiInstance)
+                        Process.GetCurrentProcess().Kill();
                 }
                 else
                 {
@@ -618,6 +621,7 @@ namespace DraveRia
                         SetupWindowSF.Show();
                     }
                 }
+                m_RegistrySetting.Close();
             }
         }
 

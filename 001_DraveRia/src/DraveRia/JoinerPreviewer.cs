@@ -42,6 +42,7 @@ namespace DraveRia
 
         FileReceivetate m_ReceiveState;
         MemoryStream m_ReadStream;
+        MemoryStream m_BufferStream;
 
         public JoinerPreviewer(
             string      JoinerID,
@@ -161,6 +162,11 @@ namespace DraveRia
             if(this.m_bRunning == false) return false;
 
             if(this.m_RefreshScheme != 1)
+            {
+                return false;
+            }
+            // An image still arriving is not cut off by asking for the next.
+            if(m_ReceiveState != FileReceivetate.kFileReceiveOperationStateStart)
             {
                 return false;
             }
@@ -296,6 +302,7 @@ namespace DraveRia
                                 m_DataOffset = 0;
 
                                 m_ReadStream = new MemoryStream();
+                                m_BufferStream = new MemoryStream();
 
                                 m_BufferLength = 8;
                                 m_ReceiveState = FileReceivetate.kFileReceiveOperationStateHeader;
@@ -319,10 +326,14 @@ namespace DraveRia
                             IntPtr ptr = (IntPtr)InData["Data"];
                             
                             Marshal.Copy(ptr, byteBuffer, 0, (int)dataLen);
+                            // A header or body block may come in several data events.
+                            m_BufferStream.Write(byteBuffer, 0, byteBuffer.Length);
 
                             if (m_BufferOffset == m_BufferLength)
                             {
                                 m_BufferOffset = 0;
+                                byteBuffer = m_BufferStream.ToArray();
+                                m_BufferStream.SetLength(0);
 
                                 switch (m_ReceiveState)
                                 {
@@ -432,6 +443,11 @@ namespace DraveRia
 
         private void OnTimedEvent(Object sender, EventArgs e)
         {
+            // An image still arriving is not cut off by asking for the next.
+            if(m_ReceiveState != FileReceivetate.kFileReceiveOperationStateStart)
+            {
+                return;
+            }
             Dictionary<string, object> InData = new Dictionary<string, object>();
             InData["Width"] = this.m_Canvas.Width;
             InData["Height"] = this.m_Canvas.Height;

@@ -113,6 +113,7 @@ namespace DraveRia
                 tbkMsg.Margin = Utility.String2Thickness(gii.GetStrValue("Startup", "MsgMargin", "0,60,0,0"));
             }
             #endregion
+            gii.Dispose();
         }
 
         /// <summary>
