@@ -13,7 +13,7 @@ namespace NSSModel
         /// really changes, so oldValue never equals newValue.
         /// </summary>
         public delegate void ConnectStatusChangedEventHandler(object Sender, int oldValue, int newValue);
-        private ConnectStatusChangedEventHandler cy;
+        private ConnectStatusChangedEventHandler m_ConnectStatusChanged;
         /// <summary>
         /// 连线状况有变化时刻
         /// </summary>
@@ -25,19 +25,19 @@ namespace NSSModel
                 // the backing field without that lock.
                 lock (this)
                 {
-                    cy += value;
+                    m_ConnectStatusChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cy -= value;
+                    m_ConnectStatusChanged -= value;
                 }
             }
         }
 
-        private FeatureStatusChangedEventHandler cz;
+        private FeatureStatusChangedEventHandler m_FeatureStatusChanged;
         /// <summary>
         /// Feature 運作状况有变化时刻
         /// </summary>
@@ -47,20 +47,20 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cz += value;
+                    m_FeatureStatusChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cz -= value;
+                    m_FeatureStatusChanged -= value;
                 }
             }
         }
 
         public delegate void ControlModeChangedEventHandler(object Sender, int oldValue, int newValue);
-        private ControlModeChangedEventHandler da;
+        private ControlModeChangedEventHandler m_ControlModeChanged;
         /// <summary>
         /// 控制模式变加刻
         /// </summary>
@@ -70,21 +70,21 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    da += value;
+                    m_ControlModeChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    da -= value;
+                    m_ControlModeChanged -= value;
                 }
             }
         }
 
 
         public delegate void JoinersChangedEventHandler(object Sender, int State, Dictionary<string, object> changeList);
-        private JoinersChangedEventHandler db;
+        private JoinersChangedEventHandler m_JoinersChanged;
         /// <summary>
         /// 进入联席会议者异动时刻
         /// </summary>
@@ -94,19 +94,19 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    db += value;
+                    m_JoinersChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    db -= value;
+                    m_JoinersChanged -= value;
                 }
             }
         }
 
-        private FeatureIncomingEventHandler dd;
+        private FeatureIncomingEventHandler m_FeatureIncoming;
         /// <summary>
         /// 客户端有功能到达时刻
         /// </summary>
@@ -116,19 +116,19 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    dd += value;
+                    m_FeatureIncoming += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    dd -= value;
+                    m_FeatureIncoming -= value;
                 }
             }
         }
 
-        private FeatureIncomingEventHandler de;
+        private FeatureIncomingEventHandler m_JoinerFeatureIncoming;
         /// <summary>
         /// 联席会议者端有功能到达时刻
         /// </summary>
@@ -138,20 +138,20 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    de += value;
+                    m_JoinerFeatureIncoming += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    de -= value;
+                    m_JoinerFeatureIncoming -= value;
                 }
             }
         }
 
         public delegate void StartFeatureRequestEventHandler(object Sender, UInt32 FeatureID);
-        private StartFeatureRequestEventHandler df;
+        private StartFeatureRequestEventHandler m_StartFeatureRequest;
         /// <summary>
         /// 遥控方有功能撥放请求时刻
         /// </summary>
@@ -161,14 +161,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    df += value;
+                    m_StartFeatureRequest += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    df -= value;
+                    m_StartFeatureRequest -= value;
                 }
             }
         }
@@ -242,8 +242,8 @@ namespace NSSModel
 
                 int oldVal = m_ConnectStatus;
                 m_ConnectStatus = value;
-                if (cy != null)
-                    cy(this, oldVal, value);
+                if (m_ConnectStatusChanged != null)
+                    m_ConnectStatusChanged(this, oldVal, value);
             }
         }
         
@@ -252,21 +252,21 @@ namespace NSSModel
         /// 2 when mirroring runs, 3 when it is suspended and 5 when it stops. StopFeatureSelf sets
         /// 4 and restores the previous value on failure.
         /// </summary>
-        private int m_FeatureStatue = 5;
+        private int m_FeatureStatus = 5;
         public int FeatureStatus
         {
-            get { return m_FeatureStatue; }
+            get { return m_FeatureStatus; }
             // Handlers run on the thread that sets the value. They may call CancelOperation, and
             // StartFeatureSelf and StopFeatureSelf check for that right after setting this.
             set
             {
-                if (m_FeatureStatue == value)
+                if (m_FeatureStatus == value)
                     return;
 
-                int oldVal = m_FeatureStatue;
-                m_FeatureStatue = value;
-                if (cz != null)
-                    cz(this, oldVal, value);
+                int oldVal = m_FeatureStatus;
+                m_FeatureStatus = value;
+                if (m_FeatureStatusChanged != null)
+                    m_FeatureStatusChanged(this, oldVal, value);
             }
         }
 
@@ -289,8 +289,8 @@ namespace NSSModel
 
                 int oldMode = m_CurrentControlMode;
                 m_CurrentControlMode = value;
-                if (da != null)
-                    da(this, oldMode, value);
+                if (m_ControlModeChanged != null)
+                    m_ControlModeChanged(this, oldMode, value);
             }
         }
 
@@ -534,9 +534,8 @@ namespace NSSModel
             }
             else
             {
-                int err10;
-                err10 = m_CommandAssistant.IssueTo(m_CSPBC, "CheckAdminExist", InData, OnCheckAdminExistReturn, 0, true, false);
-                if (err10 != 0)
+                int checkErr = m_CommandAssistant.IssueTo(m_CSPBC, "CheckAdminExist", InData, OnCheckAdminExistReturn, 0, true, false);
+                if (checkErr != 0)
                 {
                     Console.WriteLine("issue command check admin exist failed!!!");
                 }
@@ -586,7 +585,7 @@ namespace NSSModel
             if (m_ConnectStatus != 0)
                 return;
 
-            if (m_FeatureStatue != 5)
+            if (m_FeatureStatus != 5)
                 return;
 
             ConnectStatus = 3;
@@ -638,13 +637,13 @@ namespace NSSModel
             if (m_WorkingCallError < 0)
                 return m_WorkingCallError;
 
-            CommandManagerManaged player = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
+            CommandManagerManaged cm = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
             // The joiner handlers are registered before the list is asked for, so joiner changes
             // that arrive during the request are not lost.
-            cmdHandleAddJoiner = player.AddCommandHandler("AddJoiner", OnAddJoiner);
-            cmdHandleRemoveJoiner = player.AddCommandHandler("RemoveJoiner", OnRemoveJoiner);
-            cmdHandleUpdateAdmUIPlay = player.AddCommandHandler("UpdateAdmUIPlay", OnUpdateAdmUIPlay);
-            cmdHandleUpdateAdmUIStop = player.AddCommandHandler("UpdateAdmUIStop", OnUpdateAdmUIStop);
+            cmdHandleAddJoiner = cm.AddCommandHandler("AddJoiner", OnAddJoiner);
+            cmdHandleRemoveJoiner = cm.AddCommandHandler("RemoveJoiner", OnRemoveJoiner);
+            cmdHandleUpdateAdmUIPlay = cm.AddCommandHandler("UpdateAdmUIPlay", OnUpdateAdmUIPlay);
+            cmdHandleUpdateAdmUIStop = cm.AddCommandHandler("UpdateAdmUIStop", OnUpdateAdmUIStop);
 
             isAdm = true; //It's safe to change to here
 
@@ -666,25 +665,25 @@ namespace NSSModel
                 if (m_WorkingCallError < 0)
                     return m_WorkingCallError;
 
-                player = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
+                cm = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
                 if (cmdHandleAddJoiner != null)
                 {
-                    player.RemoveCommandHandler("AddJoiner", cmdHandleAddJoiner);
+                    cm.RemoveCommandHandler("AddJoiner", cmdHandleAddJoiner);
                     cmdHandleAddJoiner = null;
                 }
                 if (cmdHandleRemoveJoiner != null)
                 {
-                    player.RemoveCommandHandler("RemoveJoiner", cmdHandleRemoveJoiner);
+                    cm.RemoveCommandHandler("RemoveJoiner", cmdHandleRemoveJoiner);
                     cmdHandleRemoveJoiner = null;
                 }
                 if (cmdHandleUpdateAdmUIPlay != null)
                 {
-                    player.RemoveCommandHandler("UpdateAdmUIPlay", cmdHandleUpdateAdmUIPlay);
+                    cm.RemoveCommandHandler("UpdateAdmUIPlay", cmdHandleUpdateAdmUIPlay);
                     cmdHandleUpdateAdmUIPlay = null;
                 }
                 if (cmdHandleUpdateAdmUIStop != null)
                 {
-                    player.RemoveCommandHandler("UpdateAdmUIStop", cmdHandleUpdateAdmUIStop);
+                    cm.RemoveCommandHandler("UpdateAdmUIStop", cmdHandleUpdateAdmUIStop);
                     cmdHandleUpdateAdmUIStop = null;
                 }
 
@@ -716,25 +715,25 @@ namespace NSSModel
             if (m_WorkingCallError < 0)
                 return m_WorkingCallError;
 
-            CommandManagerManaged player = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
+            CommandManagerManaged cm = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
             if (cmdHandleAddJoiner != null)
             {
-                player.RemoveCommandHandler("AddJoiner", cmdHandleAddJoiner);
+                cm.RemoveCommandHandler("AddJoiner", cmdHandleAddJoiner);
                 cmdHandleAddJoiner = null;
             }
             if (cmdHandleRemoveJoiner != null)
             {
-                player.RemoveCommandHandler("RemoveJoiner", cmdHandleRemoveJoiner);
+                cm.RemoveCommandHandler("RemoveJoiner", cmdHandleRemoveJoiner);
                 cmdHandleRemoveJoiner = null;
             }
             if (cmdHandleUpdateAdmUIPlay != null)
             {
-                player.RemoveCommandHandler("UpdateAdmUIPlay", cmdHandleUpdateAdmUIPlay);
+                cm.RemoveCommandHandler("UpdateAdmUIPlay", cmdHandleUpdateAdmUIPlay);
                 cmdHandleUpdateAdmUIPlay = null;
             }
             if (cmdHandleUpdateAdmUIStop != null)
             {
-                player.RemoveCommandHandler("UpdateAdmUIStop", cmdHandleUpdateAdmUIStop);
+                cm.RemoveCommandHandler("UpdateAdmUIStop", cmdHandleUpdateAdmUIStop);
                 cmdHandleUpdateAdmUIStop = null;
             }
             m_Joiners.Clear();
@@ -802,7 +801,7 @@ namespace NSSModel
         {
             if (m_CSPBC == null)
                 return (int)0;
-            if ((m_FeatureStatue != 2) && (m_FeatureStatue != 3))
+            if ((m_FeatureStatus != 2) && (m_FeatureStatus != 3))
                 return 0;
 
             if (m_CurrentControlMode == 0)
@@ -827,10 +826,10 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatue == 3)
+            if (m_FeatureStatus == 3)
                 return 0;
 
-            if (m_FeatureStatue != 2)
+            if (m_FeatureStatus != 2)
                 return -1;
 
             if (m_CurrentControlMode == 0)
@@ -855,10 +854,10 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatue == 2)
+            if (m_FeatureStatus == 2)
                 return 0;
 
-            if (m_FeatureStatue != 3)
+            if (m_FeatureStatus != 3)
                 return -1;
 
             if (m_CurrentControlMode == 0)
@@ -879,7 +878,7 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatue != 2)
+            if (m_FeatureStatus != 2)
                 return -1;
             // Before the stream-mode command is sent, the feature is told that the stream will
             // restart. The result only shows whether the command was sent; the reply handler does
@@ -901,7 +900,7 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatue != 2)
+            if (m_FeatureStatus != 2)
                 return -1;
 
             // Width and height are passed to the box unchecked, as part of a DIMENSION mode
@@ -976,7 +975,7 @@ namespace NSSModel
         private int StartFeatureSelf(NSSFeature Feature, Dictionary<string, object> Options)
         {
             Console.WriteLine("StartFeatureSelf enter!!!");
-            if (m_FeatureStatue != 5)
+            if (m_FeatureStatus != 5)
                 return -1;
 
             int err;
@@ -1039,7 +1038,7 @@ namespace NSSModel
         private int StopFeatureSelf(NSSFeature Feature)
         {
             int err = 0;
-            int lastState = m_FeatureStatue;
+            int lastState = m_FeatureStatus;
 
             Dictionary<string, object> InData = new Dictionary<string, object>();
             InData.Add("JobName", "NSS_CMD_StopFeature");
@@ -1151,8 +1150,8 @@ namespace NSSModel
 
         private void execStartFeatureRequestInGUIThread(UInt32 FeatureID)
         {
-            if (df != null)
-                df.Invoke(this, FeatureID);
+            if (m_StartFeatureRequest != null)
+                m_StartFeatureRequest.Invoke(this, FeatureID);
         }
 
         /// <summary>
@@ -1192,40 +1191,40 @@ namespace NSSModel
 
             ConnectStatus = 1;
 
-            CommandManagerManaged player = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
+            CommandManagerManaged cm = PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
             if (cmdHandleChangeToConfCtrl != null)
             {
-                player.RemoveCommandHandler("ChangeToConfCtrl", cmdHandleChangeToConfCtrl);
+                cm.RemoveCommandHandler("ChangeToConfCtrl", cmdHandleChangeToConfCtrl);
                 cmdHandleChangeToConfCtrl = null;
             }
             if (cmdHandleChangeToNormal != null)
             {
-                player.RemoveCommandHandler("ChangeToNormal", cmdHandleChangeToNormal);
+                cm.RemoveCommandHandler("ChangeToNormal", cmdHandleChangeToNormal);
                 cmdHandleChangeToNormal = null;
             }
             if (cmdHandleAddJoiner != null)
             {
-                player.RemoveCommandHandler("AddJoiner", cmdHandleAddJoiner);
+                cm.RemoveCommandHandler("AddJoiner", cmdHandleAddJoiner);
                 cmdHandleAddJoiner = null;
             }
             if (cmdHandleRemoveJoiner != null)
             {
-                player.RemoveCommandHandler("RemoveJoiner", cmdHandleRemoveJoiner);
+                cm.RemoveCommandHandler("RemoveJoiner", cmdHandleRemoveJoiner);
                 cmdHandleRemoveJoiner = null;
             }
             if (cmdHandleUpdateAdmUIPlay != null)
             {
-                player.RemoveCommandHandler("UpdateAdmUIPlay", cmdHandleUpdateAdmUIPlay);
+                cm.RemoveCommandHandler("UpdateAdmUIPlay", cmdHandleUpdateAdmUIPlay);
                 cmdHandleUpdateAdmUIPlay = null;
             }
             if (cmdHandleUpdateAdmUIStop != null)
             {
-                player.RemoveCommandHandler("UpdateAdmUIStop", cmdHandleUpdateAdmUIStop);
+                cm.RemoveCommandHandler("UpdateAdmUIStop", cmdHandleUpdateAdmUIStop);
                 cmdHandleUpdateAdmUIStop = null;
             }
             if (cmdHandleStartFeatureRequest != null)
             {
-                player.RemoveCommandHandler("NS_CMD_Replay", cmdHandleStartFeatureRequest);
+                cm.RemoveCommandHandler("NS_CMD_Replay", cmdHandleStartFeatureRequest);
                 cmdHandleStartFeatureRequest = null;
             }
             if (m_CSPBC != null)
@@ -1258,9 +1257,9 @@ namespace NSSModel
                 if (m_CurrentFeature == null)
                 {
                     NSSFeature bindingFeature = null;
-                    if (dd != null)
+                    if (m_FeatureIncoming != null)
                     {
-                        dd(this, NSSFeature.TranslateFeatureName(FeatureName), ref bindingFeature);
+                        m_FeatureIncoming(this, NSSFeature.TranslateFeatureName(FeatureName), ref bindingFeature);
                     }
                     if (bindingFeature == null)
                     {
@@ -1359,8 +1358,8 @@ namespace NSSModel
 
                 changedJoiners.Add(id, joiner);
             }
-            if ((changedJoiners.Count > 0) && (db != null))
-                db(this, 0, changedJoiners);
+            if ((changedJoiners.Count > 0) && (m_JoinersChanged != null))
+                m_JoinersChanged(this, 0, changedJoiners);
         }
 
         /// <summary>
@@ -1383,8 +1382,8 @@ namespace NSSModel
                 joiner.FeatureIncoming -= m_JoinerFeatureIncomingEventHandler;
                 m_Joiners.Remove(id);
             }
-            if ((changedJoiners.Count > 0) && (db != null))
-                db(this, 1, changedJoiners);
+            if ((changedJoiners.Count > 0) && (m_JoinersChanged != null))
+                m_JoinersChanged(this, 1, changedJoiners);
         }
 
         /// <summary>
@@ -1459,8 +1458,8 @@ namespace NSSModel
         /// </summary>
         private void OnJoinersFeatureIncoming(object Sender, NSSFeature.FeatureID id, ref NSSFeature bindingFeature)
         {
-            if (de != null)
-                de(Sender, id, ref bindingFeature);
+            if (m_JoinerFeatureIncoming != null)
+                m_JoinerFeatureIncoming(Sender, id, ref bindingFeature);
         }
         #endregion
         #endregion
