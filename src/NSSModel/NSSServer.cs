@@ -800,7 +800,7 @@ namespace NSSModel
         public int StopFeature(NSSFeature Feature)
         {
             if (m_CSPBC == null)
-                return (int)0;
+                return 0;
             if ((m_FeatureStatus != 2) && (m_FeatureStatus != 3))
                 return 0;
 
@@ -1164,7 +1164,7 @@ namespace NSSModel
             if (System.Windows.Application.Current == null)
                 return;
 
-            UInt32 FeatureID = (UInt32)0;
+            UInt32 FeatureID = 0;
             if (InData.ContainsKey("FeatureID"))
                 FeatureID = Convert.ToUInt32(InData["FeatureID"]);
             
