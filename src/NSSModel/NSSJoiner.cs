@@ -41,7 +41,7 @@ namespace NSSModel
             get { return m_CurrentFeature; }
         }
 
-        private int m_FeatureStatus = 5;
+        private int m_FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_None;
         /// <summary>
         /// The values of FeatureState: 1 while a start is asked for, 2 while presenting, 5 when not.
         /// </summary>
@@ -70,7 +70,7 @@ namespace NSSModel
         /// </summary>
         public int StartFeature(NSSFeature Feature, Dictionary<string, object> Options)
         {
-            if (m_FeatureStatus != 5)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_None)
                 return -1;
 
             Dictionary<string, object> InData = JobData("NSS_CMD_StartFeature", Feature);
@@ -80,7 +80,7 @@ namespace NSSModel
             }
 
             m_OperationError = 0;
-            FeatureStatus = 1;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_Preparing;
             int err = m_OperationError;
             if (err == 0)
             {
@@ -90,7 +90,7 @@ namespace NSSModel
             if (err != 0)
             {
                 m_CurrentFeature = null;
-                FeatureStatus = 5;
+                FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_None;
             }
             return err;
         }
@@ -101,7 +101,7 @@ namespace NSSModel
         /// </summary>
         public int StopFeature(NSSFeature Feature)
         {
-            if (m_FeatureStatus != 2)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Running)
                 return 0;
             return m_CommandAssistant.IssueJobTo(m_PBC, "NSS_CMD_StopFeature", JobData("NSS_CMD_StopFeature", Feature), ref m_pWorkingJob, true, false, 20);
         }
@@ -111,7 +111,7 @@ namespace NSSModel
         /// </summary>
         public void OnFeatureStatusChanged(String FeatureName, int State)
         {
-            if (State == 2)
+            if (State == (int)FeatureState.kNSSServer_FeatureState_Running)
             {
                 if (m_CurrentFeature == null)
                 {

@@ -252,7 +252,7 @@ namespace NSSModel
         /// 2 when mirroring runs, 3 when it is suspended and 5 when it stops. StopFeatureSelf sets
         /// 4 and restores the previous value on failure.
         /// </summary>
-        private int m_FeatureStatus = 5;
+        private int m_FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_None;
         public int FeatureStatus
         {
             get { return m_FeatureStatus; }
@@ -387,7 +387,7 @@ namespace NSSModel
         /// </summary>
         public void OnFeatureStatusChanged(string FeatureName, object FeatureHandle, int State, Dictionary<string, object> Info)
         {
-            if (State == 1002)
+            if (State == (int)PMState.kState_Running)
             {
                 if (System.Windows.Application.Current == null)
                     return;
@@ -404,7 +404,7 @@ namespace NSSModel
                 if (!m_hFeatureDT.Equals(FeatureHandle))
                     return;
 
-                if (State == 1004)
+                if (State == (int)PMState.kState_Stopped)
                 {
                     if (System.Windows.Application.Current == null)
                         return; 
@@ -413,7 +413,7 @@ namespace NSSModel
                                 FeatureName, FeatureHandle
                         );
                 }
-                else if (State == 1005)
+                else if (State == (int)PMState.kState_Paused)
                 {
                     if (System.Windows.Application.Current == null)
                         return; 
@@ -438,7 +438,7 @@ namespace NSSModel
 
             switch (State)
             {
-                case 1004:
+                case (int)PMState.kState_Stopped:
                     // During Logout, the thread waiting in Logout is woken up, and it does the
                     // cleanup itself. Any other end of the session is cleaned up on the GUI thread
                     // instead.
@@ -471,7 +471,7 @@ namespace NSSModel
 
             record.m_bValid = true;
             record.m_Port = 6618;
-            record.m_WantedFeature = 128u;
+            record.m_WantedFeature = (uint)PMFeatureType.kFeatureTypeConferenceInfoFlag;
 
             ConnectStatus = 2;
             CurrentControlMode = 0;
@@ -559,7 +559,7 @@ namespace NSSModel
             cmdHandleChangeToNormal = cm.AddCommandHandler("ChangeToNormal", OnChangeToNormal);
             cmdHandleStartFeatureRequest = cm.AddCommandHandler("NS_CMD_Replay", OnStartFeatureRequest);
 
-            FeatureStatus = 5;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_None;
 
 
             // ConnectStatus only reaches 0 after all the setup above, so handlers for this change
@@ -585,7 +585,7 @@ namespace NSSModel
             if (m_ConnectStatus != 0)
                 return;
 
-            if (m_FeatureStatus != 5)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_None)
                 return;
 
             ConnectStatus = 3;
@@ -801,7 +801,7 @@ namespace NSSModel
         {
             if (m_CSPBC == null)
                 return 0;
-            if ((m_FeatureStatus != 2) && (m_FeatureStatus != 3))
+            if ((m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Running) && (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Suspend))
                 return 0;
 
             if (m_CurrentControlMode == 0)
@@ -826,10 +826,10 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatus == 3)
+            if (m_FeatureStatus == (int)FeatureState.kNSSServer_FeatureState_Suspend)
                 return 0;
 
-            if (m_FeatureStatus != 2)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Running)
                 return -1;
 
             if (m_CurrentControlMode == 0)
@@ -854,10 +854,10 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatus == 2)
+            if (m_FeatureStatus == (int)FeatureState.kNSSServer_FeatureState_Running)
                 return 0;
 
-            if (m_FeatureStatus != 3)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Suspend)
                 return -1;
 
             if (m_CurrentControlMode == 0)
@@ -878,7 +878,7 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatus != 2)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Running)
                 return -1;
             // Before the stream-mode command is sent, the feature is told that the stream will
             // restart. The result only shows whether the command was sent; the reply handler does
@@ -900,7 +900,7 @@ namespace NSSModel
             if (CurrentFeature != Feature)
                 return -1;
 
-            if (m_FeatureStatus != 2)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_Running)
                 return -1;
 
             // Width and height are passed to the box unchecked, as part of a DIMENSION mode
@@ -975,7 +975,7 @@ namespace NSSModel
         private int StartFeatureSelf(NSSFeature Feature, Dictionary<string, object> Options)
         {
             Console.WriteLine("StartFeatureSelf enter!!!");
-            if (m_FeatureStatus != 5)
+            if (m_FeatureStatus != (int)FeatureState.kNSSServer_FeatureState_None)
                 return -1;
 
             int err;
@@ -989,7 +989,7 @@ namespace NSSModel
             }
 
             m_OperationError = 0;
-            FeatureStatus = 1;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_Preparing;
 
             if (m_OperationError != 0)
             {
@@ -1025,7 +1025,7 @@ namespace NSSModel
                 if (CurrentFeature != null)
                     CurrentFeature.m_nSSServer = null;
                 CurrentFeature = null;
-                FeatureStatus = 5;
+                FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_None;
             }
 
             return err;
@@ -1047,7 +1047,7 @@ namespace NSSModel
             InData.Add("FeatureID", NSSFeature.TranslateFeatureID(Feature.m_FeatureID));
 
             m_OperationError = 0;
-            FeatureStatus = 4;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_Stopping;
             m_CurrentFeature.OnFeatureStop();
             if (m_OperationError != 0)
             {
@@ -1277,7 +1277,7 @@ namespace NSSModel
                 m_CurrentFeature.OnFeatureDidStart();
                 PMSystem.OutputDebugMessage("Mirroring start, feature handle:0x{0}", m_hFeatureDT);
             }
-            FeatureStatus = 2;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_Running;
         }
 
         private void execSetScreenMirrorStoppedContextInGUIThread(string FeatureName, Object hFeature)
@@ -1287,7 +1287,7 @@ namespace NSSModel
             if (m_CurrentFeature != null)
                 m_CurrentFeature.OnFeatureDidStop();
             m_hFeatureDT = null;
-            FeatureStatus = 5;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_None;
 
             CurrentFeature.m_nSSServer = null;
             CurrentFeature = null;
@@ -1295,7 +1295,7 @@ namespace NSSModel
 
         private void execSetScreenSuspendContextInGUIThread(string FeatureName, Object hFeature)
         {
-            FeatureStatus = 3;
+            FeatureStatus = (int)FeatureState.kNSSServer_FeatureState_Suspend;
         }
 
         private void OnSetAttrReturn(Dictionary<string, Object> InData,
@@ -1414,7 +1414,7 @@ namespace NSSModel
 
             joiner.OnFeatureStatusChanged(
                   FeatureName,
-                  2
+                  (int)FeatureState.kNSSServer_FeatureState_Running
                 );
         }
 
@@ -1439,7 +1439,7 @@ namespace NSSModel
 
             joiner.OnFeatureStatusChanged(
                   FeatureName,
-                  5
+                  (int)FeatureState.kNSSServer_FeatureState_None
                 );
         }
         private void OnSetModeReturn(Dictionary<string, Object> InData,

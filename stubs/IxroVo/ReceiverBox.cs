@@ -151,7 +151,7 @@ namespace IxroVo
             {
                 m_Sessions.Remove(Session);
                 RemoveJoiner(Session.m_OwnerID);
-                Session.ReportSessionState(1004);
+                Session.ReportSessionState((int)PMState.kState_Stopped);
             });
         }
 
@@ -328,16 +328,16 @@ namespace IxroVo
                     foreach (string presenter in new List<string>(m_PresentingJoiners))
                         RunOtherJoinerJob("NSS_CMD_StopFeature", presenter, featureName);
                     session.m_FeatureHandle = ++m_LastFeatureHandle;
-                    state = 1002;
+                    state = (int)PMState.kState_Running;
                     break;
                 case "NSS_CMD_ResumeFeature":
-                    state = 1002;
+                    state = (int)PMState.kState_Running;
                     break;
                 case "NSS_CMD_SuspendFeature":
-                    state = 1005;
+                    state = (int)PMState.kState_Paused;
                     break;
                 case "NSS_CMD_StopFeature":
-                    state = 1004;
+                    state = (int)PMState.kState_Stopped;
                     break;
                 case "NSS_CMD_StartFeature":
                     // The box asks that client to play.
@@ -351,7 +351,7 @@ namespace IxroVo
             if (session.m_FeatureHandle == null)
                 return Reply(PMPlayerError.kPMSError_FeatureNotSupport);
             object handle = session.m_FeatureHandle;
-            if (state == 1004)
+            if (state == (int)PMState.kState_Stopped)
                 session.m_FeatureHandle = null;
             PMPlayerManaged.Post(delegate () { session.ReportFeatureState(featureName, handle, state); });
             return Reply(PMPlayerError.kPMSError_NoError);
