@@ -439,7 +439,7 @@ namespace DraveRia
 
         public static void ShowAdminControlPanel()
         {
-            if (m_Setting.m_AdmControlPanelScheme == 0)
+            if (m_Setting.m_AdmControlPanelScheme == (int)EnumControlPanelScheme.BasicControlPanel)
                 AdminPanel = MainPanel;
             else
                 AdminPanel = m_AdmControlPanel;

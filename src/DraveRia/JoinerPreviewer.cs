@@ -60,7 +60,7 @@ namespace DraveRia
             string  strServiceName = "PlayerService_DataService";
             Dictionary<string, object> InData = new Dictionary<string, object>();
 
-            InData["ExchangeType"] = 0;
+            InData["ExchangeType"] = (int)PMMsgDataExchangeType.kOne2One;
             InData["JoinerCount"] = 1;
             InData["JoinerID_0"] = this.m_JoinerID;
 

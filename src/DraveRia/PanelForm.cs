@@ -341,16 +341,16 @@ namespace DraveRia
                 userInfoDictionary["VALUE"] = (string)strFilter;
                 nc.PostNotification("PM_VSP_VSPFilter_Name", userInfoDictionary);
 
-                // uiFlag marks which encoder options in this dictionary are meaningful: 16384 for
-                // profile, 2 for bit rate. For example, profile 2 with bit rate 4000 gives flags
-                // 16386 and both keys; profile 0 with bit rate 0 gives flags 0 and no option keys.
+                // uiFlag marks which encoder options in this dictionary are meaningful: one flag for
+                // profile, one for bit rate. For example, profile 2 with bit rate 4000 gives both
+                // flags and both keys; profile 0 with bit rate 0 gives flags 0 and no option keys.
                 UInt32 uiFlag = 0;
                 userInfoDictionary = new Dictionary<string, object>();
                 // A profile index outside 1 to 4 still sets the profile flag but adds no profile
                 // key.
                 if (m_Setting.m_iEO_ProfileIdx != 0)
                 {
-                    uiFlag |= 16384u;
+                    uiFlag |= (uint)PMEncoderConfigFlag.kVEConfig_ProfileType;
                     if (m_Setting.m_iEO_ProfileIdx == 1)
                     {
                         userInfoDictionary.Add("PM_VS_VideoEncoder_Option_Profile", 1);
@@ -370,7 +370,7 @@ namespace DraveRia
                 }
                 if (m_Setting.m_iEO_BitRate != 0)
                 {
-                    uiFlag |= 2u;
+                    uiFlag |= (uint)PMEncoderConfigFlag.kVEConfig_bitrate;
                     userInfoDictionary.Add("PM_VS_VideoEncoder_Option_BitRate", (int)m_Setting.m_iEO_BitRate);
                 }
 
@@ -741,7 +741,7 @@ namespace DraveRia
             }
             // Scheme 1 is set before delegating, so the conference control click sees the admin
             // panel scheme.
-            m_Setting.m_AdmControlPanelScheme = 1;
+            m_Setting.m_AdmControlPanelScheme = (int)EnumControlPanelScheme.AdminControlPanel;
             ConfCtrl_Click(sender, e);
         }
 
@@ -1099,7 +1099,7 @@ namespace DraveRia
         }
 
         /// <summary>
-        /// The aspect ratio is taken from the transmitter. While FeatureStatus is 2 it is pushed
+        /// The aspect ratio is taken from the transmitter. While the mirror runs it is pushed
         /// again after a 2-second wait, which blocks the UI thread for that time.
         /// </summary>
         private void AutoRatio_Click(object sender, RoutedEventArgs e)
@@ -1110,7 +1110,7 @@ namespace DraveRia
             {
                 m_Setting.AspectRatio = currentRatio;
             }
-            if (m_Server.FeatureStatus == 2)
+            if (m_Server.FeatureStatus == (int)FeatureState.kNSSServer_FeatureState_Running)
             {
                 System.Threading.Thread.Sleep(2000);
                 setAspectRatio(m_Setting.AspectRatio);
