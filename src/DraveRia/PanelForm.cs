@@ -166,8 +166,7 @@ namespace DraveRia
                 return;
             }
 
-            BelongingsRecordManaged currentRecord = null;
-            currentRecord = m_Server.GetCurrentLoginRecord();
+            BelongingsRecordManaged currentRecord = m_Server.GetCurrentLoginRecord();
             lbServerName.Content = currentRecord.m_Name;
             lbAddress.Content = currentRecord.m_Address;
 
@@ -286,7 +285,7 @@ namespace DraveRia
                 NotificationManagerManaged nc = NotificationManagerManaged.defaultNotificationManager();
                 Dictionary<string, object> userInfoDictionary = new Dictionary<string, object>();
 
-                userInfoDictionary["VALUE"] = (bool)m_Setting.m_bFileShareEnable;
+                userInfoDictionary["VALUE"] = m_Setting.m_bFileShareEnable;
                 nc.PostNotification("PM_FT_Enable", userInfoDictionary);
 
                 // The PIN, root path and desktop-disable notifications are sent only when file
@@ -295,7 +294,7 @@ namespace DraveRia
                 {
 
                     userInfoDictionary = new Dictionary<string, object>();
-                    userInfoDictionary["VALUE"] = (string)m_Setting.m_FileSharePinCode;
+                    userInfoDictionary["VALUE"] = m_Setting.m_FileSharePinCode;
                     nc.PostNotification("PM_Desktop_Password", userInfoDictionary);
 
                     // An empty root path is not posted, so the engine keeps its previous root
@@ -303,21 +302,21 @@ namespace DraveRia
                     if (m_Setting.m_FileShareRootPath != "")
                     {
                         userInfoDictionary = new Dictionary<string, object>();
-                        userInfoDictionary["root"] = (string)m_Setting.m_FileShareRootPath;
+                        userInfoDictionary["root"] = m_Setting.m_FileShareRootPath;
                         nc.PostNotification("PM_FT_RootPaths", userInfoDictionary);
                     }
 
                     userInfoDictionary = new Dictionary<string, object>();
-                    userInfoDictionary["VALUE"] = (bool)false;
+                    userInfoDictionary["VALUE"] = false;
                     nc.PostNotification("PM_Desktop_Enable", userInfoDictionary);
                 }
 
                 userInfoDictionary = new Dictionary<string, object>();
-                userInfoDictionary["VALUE"] = (bool)m_Setting.m_bDisableAero;
+                userInfoDictionary["VALUE"] = m_Setting.m_bDisableAero;
                 nc.PostNotification("Desktop_Win_Options_DisableAero", userInfoDictionary);
 
                 userInfoDictionary = new Dictionary<string, object>();
-                userInfoDictionary["VALUE"] = (int)m_Setting.m_iFPSConstraint;
+                userInfoDictionary["VALUE"] = m_Setting.m_iFPSConstraint;
                 nc.PostNotification("PM_Feature_Video_FPS", userInfoDictionary);
 
                 String strFilter = "Default";
@@ -334,11 +333,11 @@ namespace DraveRia
                 }
 
                 userInfoDictionary = new Dictionary<string, object>();
-                userInfoDictionary["VALUE"] = (string)strEncoder;
+                userInfoDictionary["VALUE"] = strEncoder;
                 nc.PostNotification("PM_VSP_VSVideoEncoder_Name", userInfoDictionary);
 
                 userInfoDictionary = new Dictionary<string, object>();
-                userInfoDictionary["VALUE"] = (string)strFilter;
+                userInfoDictionary["VALUE"] = strFilter;
                 nc.PostNotification("PM_VSP_VSPFilter_Name", userInfoDictionary);
 
                 // uiFlag marks which encoder options in this dictionary are meaningful: one flag for
@@ -371,7 +370,7 @@ namespace DraveRia
                 if (m_Setting.m_iEO_BitRate != 0)
                 {
                     uiFlag |= (uint)PMEncoderConfigFlag.kVEConfig_bitrate;
-                    userInfoDictionary.Add("PM_VS_VideoEncoder_Option_BitRate", (int)m_Setting.m_iEO_BitRate);
+                    userInfoDictionary.Add("PM_VS_VideoEncoder_Option_BitRate", m_Setting.m_iEO_BitRate);
                 }
 
                 userInfoDictionary.Add("PM_VS_VideoEncoder_Option_Flags", uiFlag);
@@ -381,11 +380,11 @@ namespace DraveRia
                 // The blending value sent is the inverse of the "disable" setting.
                 if (m_Setting.m_bDisableOverlayBlending == true)
                 {
-                    userInfoDictionary["VALUE"] = (bool)false;
+                    userInfoDictionary["VALUE"] = false;
                 }
                 else
                 {
-                    userInfoDictionary["VALUE"] = (bool)true;
+                    userInfoDictionary["VALUE"] = true;
                 }
                 nc.PostNotification("PM_Desktop_Config_Overlay_Blending", userInfoDictionary);
 
@@ -399,8 +398,6 @@ namespace DraveRia
                     AppSetting.SaveAttachedDisplay("",0);
                 }
 
-                ExtendedDisplayControllerManaged extendController;
-                bool BResult;
                 if (m_Setting.MirrorMode == 1)
                 {
                     // With no extend controller, MirrorMode 1 is served as a main-display mirror,
@@ -413,10 +410,10 @@ namespace DraveRia
                     }
                     else
                     {
-                        extendController = ExtendedDisplayControllerManaged.defaultExtendedDisplayController();
+                        ExtendedDisplayControllerManaged extendController = ExtendedDisplayControllerManaged.defaultExtendedDisplayController();
                         if (extendController != null)
                         {
-                            BResult = extendController.AttachExtendedDisplay();
+                            bool BResult = extendController.AttachExtendedDisplay();
                             // If attaching fails, only an error box is shown; the mirror mode is
                             // left unchanged and nothing is saved, so no stale display is recorded
                             // for the next run.
@@ -453,7 +450,7 @@ namespace DraveRia
                 }
 
                 Dictionary<string, object> userInfoAA = new Dictionary<string, object>();
-                userInfoAA["VALUE"] = (bool)m_Setting.AutoAdj;
+                userInfoAA["VALUE"] = m_Setting.AutoAdj;
                 nc.PostNotification("PM_Desktop_Auto_Adjust", userInfoAA);
             }
 	    }
@@ -633,17 +630,15 @@ namespace DraveRia
             // StreamingMode 1 sends encoder profile 3; any other mode sends profile 2.
             if (m_Setting.StreamingMode == 1)
             {
-                int iProfile = 3;
                 Dictionary<string, object> userInfoDictionary = new Dictionary<string, object>();
-                userInfoDictionary["VALUE"] = (int)iProfile;
+                userInfoDictionary["VALUE"] = 3;
                 NotificationManagerManaged nc = NotificationManagerManaged.defaultNotificationManager();
                 nc.PostNotification("PM_VS_VideoEncoder_Option_Profile", userInfoDictionary);
             }
             else   // BALANCED as default
             {
-                int iProfile_B = 2;
                 Dictionary<string, object> userInfoDictionary_B = new Dictionary<string, object>();
-                userInfoDictionary_B["VALUE"] = (int)iProfile_B;
+                userInfoDictionary_B["VALUE"] = 2;
                 NotificationManagerManaged nc_B = NotificationManagerManaged.defaultNotificationManager();
                 nc_B.PostNotification("PM_VS_VideoEncoder_Option_Profile", userInfoDictionary_B);
             }
@@ -848,7 +843,6 @@ namespace DraveRia
             else
             {
                 af.Close();
-                af = null;
                 af = new AboutForm();
             }
 
@@ -857,8 +851,7 @@ namespace DraveRia
 
         private void webConfiguration_MouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
-            BelongingsRecordManaged currentRecord = null;
-            currentRecord = m_Server.GetCurrentLoginRecord();
+            BelongingsRecordManaged currentRecord = m_Server.GetCurrentLoginRecord();
             // Which receiver page opens depends on isDefaultWebPage: setup when set, admin
             // otherwise. The pages are plain http at the login record's address.
             if (isDefaultWebPage == true)
@@ -873,16 +866,14 @@ namespace DraveRia
 
         private void webRemote_MouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
-            BelongingsRecordManaged currentRecord = null;
-            currentRecord = m_Server.GetCurrentLoginRecord();
+            BelongingsRecordManaged currentRecord = m_Server.GetCurrentLoginRecord();
 
             Process.Start("http://" + currentRecord.m_Address + "/remote");
         }
 
         private void AirView_MouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
-            BelongingsRecordManaged currentRecord = null;
-            currentRecord = m_Server.GetCurrentLoginRecord();
+            BelongingsRecordManaged currentRecord = m_Server.GetCurrentLoginRecord();
             Process.Start("http://" + currentRecord.m_Address + "/remote/AirView.html");
         }
 
@@ -955,7 +946,6 @@ namespace DraveRia
             else
             {
                 formAdvOpt.Close();
-                formAdvOpt = null;
                 formAdvOpt = new AdvancedOptions();
             }
             formAdvOpt.Show();
@@ -1083,7 +1073,7 @@ namespace DraveRia
             NotificationManagerManaged nc = NotificationManagerManaged.defaultNotificationManager();
             Dictionary<string, object> userInfoDictionary = new Dictionary<string, object>();
 
-            userInfoDictionary["VALUE"] = (bool)m_Setting.AutoAdj;
+            userInfoDictionary["VALUE"] = m_Setting.AutoAdj;
             nc.PostNotification("PM_Desktop_Auto_Adjust", userInfoDictionary);
         }
 
@@ -1094,7 +1084,7 @@ namespace DraveRia
             NotificationManagerManaged nc = NotificationManagerManaged.defaultNotificationManager();
             Dictionary<string, object> userInfoDictionary = new Dictionary<string, object>();
 
-            userInfoDictionary["VALUE"] = (bool)m_Setting.AutoAdj;
+            userInfoDictionary["VALUE"] = m_Setting.AutoAdj;
             nc.PostNotification("PM_Desktop_Auto_Adjust", userInfoDictionary);
         }
 
@@ -1122,9 +1112,7 @@ namespace DraveRia
         #region Audio Volume controller
         private void VolumeSlider_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            Double value;
-
-            value = VolumeSlider.Value;
+            Double value = VolumeSlider.Value;
             Console.WriteLine("Slider value = {0}", value);
             // The slider's double value is truncated toward zero, so 7.9 becomes 7.
             Volume_num = (int)value;
