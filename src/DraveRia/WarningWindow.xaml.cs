@@ -70,7 +70,7 @@ namespace DraveRia
             Boolean _bLogo = false;
 
             #region "LOGO"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Logo", (int)0));
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Logo", 0));
             if (_bLogo == true)
             {
                 _uri = new Uri(System.Windows.Forms.Application.StartupPath + "\\UI\\Default\\Company_logo_name.png", UriKind.Absolute);
@@ -80,7 +80,7 @@ namespace DraveRia
             #endregion
 
             #region "背景"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Background", (int)0));
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Background", 0));
             if (_bLogo == true)
             {
                 _uri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Startup_bg.png", UriKind.Absolute);
@@ -96,7 +96,7 @@ namespace DraveRia
             #endregion
 
             #region "標題"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Title", (int)1));
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Title", 1));
             if(_bLogo == false)
             {
                 lbProductName.Visibility = Visibility.Hidden;
@@ -104,7 +104,7 @@ namespace DraveRia
             #endregion
 
             #region "MSG"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Message", (int)0));
+            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Message", 0));
             if (_bLogo == true)
             {
                 var bc = new BrushConverter();
@@ -133,7 +133,7 @@ namespace DraveRia
                 string colorStr = gii.GetStrValue("Company", "Color", "#FFF0F0F0");
                 brBase.Background = (Brush)bc.ConvertFrom(colorStr);
                 grBase.Background = (Brush)bc.ConvertFrom(colorStr);
-                if (Convert.ToBoolean(gii.GetIntValue("Company", "Visible", (int)0)) == true)
+                if (Convert.ToBoolean(gii.GetIntValue("Company", "Visible", 0)) == true)
                 {
                     imCompanyLogo.Visibility = Visibility.Visible;
                 }
@@ -141,9 +141,9 @@ namespace DraveRia
                 {
                     imCompanyLogo.Visibility = Visibility.Collapsed;
                 }
-                imCompanyLogo.Height = (double)gii.GetIntValue("Company", "Height", (int)30);
-                imCompanyLogo.Width = (double)gii.GetIntValue("Company", "Width", (int)113);
-                imCompanyLogo.Margin = new Thickness((double)gii.GetIntValue("Company", "Left", (int)10), (double)gii.GetIntValue("Company", "Top", (int)4), 0, 0);
+                imCompanyLogo.Height = gii.GetIntValue("Company", "Height", 30);
+                imCompanyLogo.Width = gii.GetIntValue("Company", "Width", 113);
+                imCompanyLogo.Margin = new Thickness(gii.GetIntValue("Company", "Left", 10), gii.GetIntValue("Company", "Top", 4), 0, 0);
             }
             catch { }
             gii.Dispose();
@@ -176,7 +176,7 @@ namespace DraveRia
             int handle = Utility.FindWindow(null, "GoShareMonitor#");
             if(handle > 0)
             {
-                Utility.PostMessage(handle, 8193u, (int)0, (int)0);
+                Utility.PostMessage(handle, 8193u, 0, 0);
                 PMSystem.OutputDebugMessage_F("Send recall nScreenShare command!");
             }
             Process.GetCurrentProcess().Kill();
