@@ -67,11 +67,11 @@ namespace DraveRia
             Uri _uri;
             ImageSource _image;
             GetIniFile gii = new GetIniFile(InitWindow.UiFolder + "\\Position.ini");
-            Boolean _bLogo = false;
+            Boolean _bEnable = false;
 
             #region "LOGO"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Logo", 0));
-            if (_bLogo == true)
+            _bEnable = Convert.ToBoolean(gii.GetIntValue("Startup", "Logo", 0));
+            if (_bEnable == true)
             {
                 _uri = new Uri(System.Windows.Forms.Application.StartupPath + "\\UI\\Default\\Company_logo_name.png", UriKind.Absolute);
                 _image = new BitmapImage(_uri);
@@ -80,8 +80,8 @@ namespace DraveRia
             #endregion
 
             #region "背景"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Background", 0));
-            if (_bLogo == true)
+            _bEnable = Convert.ToBoolean(gii.GetIntValue("Startup", "Background", 0));
+            if (_bEnable == true)
             {
                 _uri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Startup_bg.png", UriKind.Absolute);
                 _image = new BitmapImage(_uri);
@@ -96,16 +96,16 @@ namespace DraveRia
             #endregion
 
             #region "標題"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Title", 1));
-            if(_bLogo == false)
+            _bEnable = Convert.ToBoolean(gii.GetIntValue("Startup", "Title", 1));
+            if(_bEnable == false)
             {
                 lbProductName.Visibility = Visibility.Hidden;
             }
             #endregion
 
             #region "MSG"
-            _bLogo = Convert.ToBoolean(gii.GetIntValue("Startup", "Message", 0));
-            if (_bLogo == true)
+            _bEnable = Convert.ToBoolean(gii.GetIntValue("Startup", "Message", 0));
+            if (_bEnable == true)
             {
                 var bc = new BrushConverter();
                 tbkMsg.Foreground = (Brush)bc.ConvertFrom(gii.GetStrValue("Startup", "MsgFontColor", "#FFFFFFFF"));
