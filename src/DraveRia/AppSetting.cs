@@ -50,7 +50,7 @@ namespace DraveRia
         private Int32 m_StreamingMode;
         private Int32 m_ResolutionIndex;
         private Int32 m_ResolutionType;
-        private Int32 m_AspectRation = 0;             // AspectRatio
+        private Int32 m_AspectRatio = 0;             // AspectRatio
         private Boolean m_bAutoAdj = false;           // AutoAdj
         public Boolean m_bDisableAero = false;          // DisableAero
 
@@ -578,13 +578,13 @@ namespace DraveRia
         {
             get 
             {
-                return m_AspectRation; 
+                return m_AspectRatio; 
             }
             set 
             {
-                if (m_AspectRation == value) return;
-                Int32 oldValue = m_AspectRation;
-                m_AspectRation = value;
+                if (m_AspectRatio == value) return;
+                Int32 oldValue = m_AspectRatio;
+                m_AspectRatio = value;
 
                 if (AspectRatioChanged != null)
                     AspectRatioChanged(this, oldValue, value);
