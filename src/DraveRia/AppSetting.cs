@@ -113,7 +113,7 @@ namespace DraveRia
         public Boolean m_bLogFile;
 
         public static int m_RemoteCursorMode = 1; //RemoteCursorMode
-        public String m_bLanCode = "0409"; //Language
+        public String m_LanCode = "0409"; //Language
 
         //for Multi Instance
         public Boolean m_bMultiInstance;
@@ -212,7 +212,7 @@ namespace DraveRia
             {
                 rk_Standard.SetValue("AutoSave", Setting.m_bAutoSave);
                 if (rk_Standard.GetValue("Language") != null)
-                    Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language"));
+                    Setting.m_LanCode = Convert.ToString(rk_Standard.GetValue("Language"));
                 rk_Standard.Close();
                 return true;
             }
@@ -224,7 +224,7 @@ namespace DraveRia
             // for everything else.
             if (!Setting.AutoSave)
             {
-                Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language", Setting.m_bLanCode));
+                Setting.m_LanCode = Convert.ToString(rk_Standard.GetValue("Language", Setting.m_LanCode));
                 rk_Standard.Close();
                 return true;
             }
@@ -252,7 +252,7 @@ namespace DraveRia
                 Setting.AutoAdj = Convert.ToBoolean(rk_Standard.GetValue("AutoAdj"));
             }
 
-            Setting.m_bLanCode = Convert.ToString(rk_Standard.GetValue("Language", Setting.m_bLanCode));
+            Setting.m_LanCode = Convert.ToString(rk_Standard.GetValue("Language", Setting.m_LanCode));
 
             Setting.m_bDisableAero = Convert.ToBoolean(rk_Standard.GetValue("DisableAero"));
             Setting.m_bEnableHWEncoder = Convert.ToBoolean(rk_Standard.GetValue("EnableHWEncoder"));
@@ -334,7 +334,7 @@ namespace DraveRia
                 rk.SetValue("AutoScaleDown", Setting.m_bAutoScaleDown);
                 rk.SetValue("PowerPointPresentationMode", Setting.m_bPowerPointPresentationMode);
                 rk.SetValue("AutoPlay", Setting.m_psSetting.bAutoPlay);
-                rk.SetValue("Language", Setting.m_bLanCode);
+                rk.SetValue("Language", Setting.m_LanCode);
             }
             else
             {

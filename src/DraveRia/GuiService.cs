@@ -29,7 +29,7 @@ namespace DraveRia
         /// </summary>
         public String GetLanuageString(String id, String section, String defaultString)
         {
-            String lanCode = AppSetting.GetDefaultSetting().m_bLanCode;
+            String lanCode = AppSetting.GetDefaultSetting().m_LanCode;
             if (lanCode != m_LanCode)
             {
                 m_LanCode = lanCode;
