@@ -63,7 +63,7 @@ namespace DraveRia
         public static AdminControlPanel m_AdmControlPanel = null;
         public static System.Threading.AutoResetEvent waitEvent;
         public static string sDefaultLoginPwd = "<DEFAULT_LOGIN_PASSWORD>";
-        public static int m_bWaitingTime = 20;
+        public static int m_WaitingTime = 20;
 
         private Mutex m;
         private RegistryKey m_RegistrySetting;
@@ -656,7 +656,7 @@ namespace DraveRia
                 bLicenseKeyCheck = Convert.ToBoolean(iniFile.GetIntValue("LicenseKeyCheck", "Enable", 0));
                 bSelfTestSelection = Convert.ToBoolean(iniFile.GetIntValue("SelfTestDialog", "Enable", 0));
 
-                m_bWaitingTime = Convert.ToInt32(iniFile.GetIntValue("Functions", "WaitingDiscoveryTime", 20));
+                m_WaitingTime = Convert.ToInt32(iniFile.GetIntValue("Functions", "WaitingDiscoveryTime", 20));
 
                 int nProtocol = iniFile.GetIntValue("Functions", "LanAdvProtocol", 0);
                 IxroVo.NotificationManagerManaged notiMger = IxroVo.NotificationManagerManaged.defaultNotificationManager();

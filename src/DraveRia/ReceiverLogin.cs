@@ -11,7 +11,7 @@ namespace DraveRia
     /// <summary>
     /// Lists in a window's list the receivers that PMSystem's scan reports, and logs in to one of
     /// them: the window hides and the main panel plays, or WarningWindow tells of the failure.
-    /// With auto login, the first receiver reported within InitWindow.m_bWaitingTime seconds is
+    /// With auto login, the first receiver reported within InitWindow.m_WaitingTime seconds is
     /// logged in to with the default login code. Closing the window before a login ends the
     /// program.
     /// </summary>
@@ -30,7 +30,7 @@ namespace DraveRia
             if (bAutoLogin)
             {
                 m_AutoLoginTimer = new DispatcherTimer();
-                m_AutoLoginTimer.Interval = TimeSpan.FromSeconds(InitWindow.m_bWaitingTime);
+                m_AutoLoginTimer.Interval = TimeSpan.FromSeconds(InitWindow.m_WaitingTime);
                 m_AutoLoginTimer.Tick += delegate (object sender, EventArgs e)
                 {
                     m_AutoLoginTimer.Stop();
