@@ -604,16 +604,16 @@ namespace DraveRia
                 if (DontShowAgain == "")
                 {
                     m_RegistrySetting.SetValue("DontShowAgain", "NO");
-                    DiagConfirmation Backdoor = new DiagConfirmation();
+                    DiagConfirmation diagConfirmation = new DiagConfirmation();
 
-                    Backdoor.ShowDialog();
+                    diagConfirmation.ShowDialog();
                 }
                 else
                 {
                     if (DontShowAgain == "NO")
                     {
-                        DiagConfirmation Backdoor = new DiagConfirmation();
-                        Backdoor.ShowDialog();
+                        DiagConfirmation diagConfirmation = new DiagConfirmation();
+                        diagConfirmation.ShowDialog();
                     }
                     else
                     {
