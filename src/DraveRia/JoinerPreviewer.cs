@@ -199,18 +199,16 @@ namespace DraveRia
             this.m_WorkingResult = (int)InData["ErrorCode"];
             if(this.m_WorkingResult >= 0)
             {
-                object obj1 = null;
-                object obj2 = null;
                 //Get MSG and DATA exchange ids released by client after exchange opening is done...
-                obj1 = InData["MsgExchangeID"];
-                obj2 = InData["DataExchangeID"];
+                object msgExchangeID = InData["MsgExchangeID"];
+                object dataExchangeID = InData["DataExchangeID"];
 
-                if(obj1 != null)
+                if(msgExchangeID != null)
                 {
-                    this.m_WorkingMsgExchangeID = (uint)obj1;
-                    if(obj2 != null)
+                    this.m_WorkingMsgExchangeID = (uint)msgExchangeID;
+                    if(dataExchangeID != null)
                     {
-                        this.m_WorkingDataExchangeID = (uint)obj2;
+                        this.m_WorkingDataExchangeID = (uint)dataExchangeID;
                     }
                 }
             }
@@ -289,9 +287,7 @@ namespace DraveRia
 
                 case 0x0002:
                     {
-                        Dispatcher dis = Application.Current.Dispatcher;
-
-                        dis.Invoke(new Action(() =>
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             uint dataLen = (uint)InData["DataLen"];
 
