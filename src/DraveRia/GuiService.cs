@@ -27,7 +27,7 @@ namespace DraveRia
         /// <summary>
         /// The text for id in the section, or the default when the language has none.
         /// </summary>
-        public String GetLanuageString(String id, String section, String defaultString)
+        public String GetLanguageString(String id, String section, String defaultString)
         {
             String lanCode = AppSetting.GetDefaultSetting().m_LanCode;
             if (lanCode != m_LanCode)

@@ -176,15 +176,15 @@ namespace DraveRia
             StartupWindow = new Startup();
             StartupWindow.ResetLanguage();
             StartupWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-            StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("IDS_INITIAL_SYSTEM", "WarningWindow", "Initial system...");
+            StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString("IDS_INITIAL_SYSTEM", "WarningWindow", "Initial system...");
             StartupWindow.Show();
             System.Windows.Input.Mouse.OverrideCursor = null;
-            StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("IDS_SEARCH_DONGLE", "WarningWindow", "Searching dongle...");
+            StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString("IDS_SEARCH_DONGLE", "WarningWindow", "Searching dongle...");
             Utility.RedrawUi();
 
             DongleControl.Init();
 
-            StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("IDS_INITIAL_SYSTEM_SETTING", "WarningWindow", "Initial system setting...");
+            StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString("IDS_INITIAL_SYSTEM_SETTING", "WarningWindow", "Initial system setting...");
             Utility.RedrawUi();
             DongleControl.GetDongleData();
 
@@ -200,7 +200,7 @@ namespace DraveRia
                    ))
             {
                 // scan AP on begin
-                StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("SEARCH_AP", "Startup", "Searching AP list...");
+                StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString("SEARCH_AP", "Startup", "Searching AP list...");
                 Utility.RedrawUi();
                 DongleControl.TestConnect();
                 StartupWindow.Visibility = System.Windows.Visibility.Hidden;
@@ -541,7 +541,7 @@ namespace DraveRia
                     NSSModel.NSSServer.GetDefaultNSSServer().GetPMSystem().StartScanBelongings();
                     StartupWindow.Visibility = System.Windows.Visibility.Visible;        
                     StartupWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-                    StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("AUTO_LOGIN", "Startup", "Auto login...");
+                    StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString("AUTO_LOGIN", "Startup", "Auto login...");
                     Utility.RedrawUi();
                 }
                 else
@@ -676,16 +676,16 @@ namespace DraveRia
             GetIniFile iniFile = new GetIniFile(UiFolder + "\\Functions.ini");
             try
             {
-                this.Title = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "WINDOW_TITLE", "TITLE"), szSection, CustomerInfo.m_NssProductionName);
-                lbSerialNumber.Content = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "TEXTBOX_SERIALNUMBER", "SERIALNUMBER"),szSection, "Serial Number");
-                btnOK.Content = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "BUTTTON_OK", "OK"), szSection, "OK");
-                btnExit.Content = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "BUTTTON_EXIT", "EXIT"), szSection, "EXIT");
-                MessageBox_MacAdress_Warning = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_MACADDRESS_WARNING", "MACADDRESS_WARNING"), szSection, "Can't find available MAC address, ScreenShare is not able to store product serial number.\nPlease check your network settings");
-                MessageBox_MacAdress_Compatible_Warning = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_MACADDRESS_COMPATIBLE_WARNING", "MACADDRESS_COMPATIBLE_WARNING"), szSection, "Key is invalid!!\nCan't find compatible MAC address in this system, please check your network settings or re-enter product serial number.");
-                MessageBox_SerialNumber_Warning = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_SERIALNUMBER_WARNING", "SERIALNUMBER_WARNING"), szSection, "Please Enter Serial Number.");
-                MessageBox_Key_Invalid_Warning = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_KEY_INVALID_WARNING", "KEY_INVALID_WARNING"), szSection, "Key is invalid!!");
-                MessageBox_StartApp_Warning = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_STARTAPP_WARNING", "STARTAPP_WARNING"), szSection, "Launch ScreenShare in background since Diagnostic tool is running!");
-                MessageBox_Warning = GuiService.GetDefaultGuiService().GetLanuageString(iniFile.GetStrValue(szSection, "WARNING", "WARNING"), szSection, "Warning");
+                this.Title = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "WINDOW_TITLE", "TITLE"), szSection, CustomerInfo.m_NssProductionName);
+                lbSerialNumber.Content = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "TEXTBOX_SERIALNUMBER", "SERIALNUMBER"),szSection, "Serial Number");
+                btnOK.Content = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "BUTTTON_OK", "OK"), szSection, "OK");
+                btnExit.Content = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "BUTTTON_EXIT", "EXIT"), szSection, "EXIT");
+                MessageBox_MacAdress_Warning = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_MACADDRESS_WARNING", "MACADDRESS_WARNING"), szSection, "Can't find available MAC address, ScreenShare is not able to store product serial number.\nPlease check your network settings");
+                MessageBox_MacAdress_Compatible_Warning = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_MACADDRESS_COMPATIBLE_WARNING", "MACADDRESS_COMPATIBLE_WARNING"), szSection, "Key is invalid!!\nCan't find compatible MAC address in this system, please check your network settings or re-enter product serial number.");
+                MessageBox_SerialNumber_Warning = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_SERIALNUMBER_WARNING", "SERIALNUMBER_WARNING"), szSection, "Please Enter Serial Number.");
+                MessageBox_Key_Invalid_Warning = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_KEY_INVALID_WARNING", "KEY_INVALID_WARNING"), szSection, "Key is invalid!!");
+                MessageBox_StartApp_Warning = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "MESSAGEBOX_STARTAPP_WARNING", "STARTAPP_WARNING"), szSection, "Launch ScreenShare in background since Diagnostic tool is running!");
+                MessageBox_Warning = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue(szSection, "WARNING", "WARNING"), szSection, "Warning");
             }
             catch { }
             iniFile.Dispose();

@@ -681,9 +681,9 @@ namespace DraveRia
                 return;
             TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
-            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string ANNOTATOR_UNAVAILABLE_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_UNAVAILABLE_WARNING", "ANNOTATOR_UNAVAILABLE_WARNING"), "PanelForm", "Annotator.exe is not available");
-            string ANNOTATOR_RUNNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_RUNNING_WARNING", "ANNOTATOR_RUNNING_WARNING"), "PanelForm", "Annotator.exe is running");
+            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+            string ANNOTATOR_UNAVAILABLE_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_UNAVAILABLE_WARNING", "ANNOTATOR_UNAVAILABLE_WARNING"), "PanelForm", "Annotator.exe is not available");
+            string ANNOTATOR_RUNNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_RUNNING_WARNING", "ANNOTATOR_RUNNING_WARNING"), "PanelForm", "Annotator.exe is running");
 
             // Only one annotator is launched: if any process named PMAnnotator is running, a
             // warning is shown instead.
@@ -815,8 +815,8 @@ namespace DraveRia
                     return;
                 TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
-                string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-                string SOFTWARE_UPDATE_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_SOFTWARE_UPDATE_WARNING", "SOFTWARE_UPDATE_WARNING"), "PanelForm", "No software update setting!");
+                string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+                string SOFTWARE_UPDATE_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_SOFTWARE_UPDATE_WARNING", "SOFTWARE_UPDATE_WARNING"), "PanelForm", "No software update setting!");
                 strObj.Dispose();
 
                 System.Windows.MessageBox.Show(SOFTWARE_UPDATE_STRING, WARNING_STRING, MessageBoxButton.OK, MessageBoxImage.Stop);
@@ -981,7 +981,7 @@ namespace DraveRia
                 // "changing mode" screen, and the auth window is hidden.
                 if (m_Setting.m_essmMode == Utility.eScreenShareMode.ViewShare && m_Setting.m_erRole == Utility.eRole.Host)
                 {
-                    InitWindow.StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("CHANGE_MODE", "Startup", "Changing mode.....");
+                    InitWindow.StartupWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString("CHANGE_MODE", "Startup", "Changing mode.....");
                     InitWindow.StartupWindow.Show();
                     AuthWin.Hide();
 
@@ -1013,8 +1013,8 @@ namespace DraveRia
 
             TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
-            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string CHANGE_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_CHANGE_ADMIN_PASSWORD_WARNING", "CHANGE_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to change admin password?");
+            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+            string CHANGE_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_CHANGE_ADMIN_PASSWORD_WARNING", "CHANGE_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to change admin password?");
             strObj.Dispose();
 
             MessageBoxResult ret = System.Windows.MessageBox.Show(CHANGE_ADMIN_PASSWORD_STRING, WARNING_STRING, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -1044,8 +1044,8 @@ namespace DraveRia
 
             TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
 
-            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string RESET_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanuageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_RESET_ADMIN_PASSWORD_WARNING", "RESET_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to reset admin password?");
+            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+            string RESET_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_RESET_ADMIN_PASSWORD_WARNING", "RESET_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to reset admin password?");
             strObj.Dispose();
 
             MessageBoxResult ret = System.Windows.MessageBox.Show(RESET_ADMIN_PASSWORD_STRING, WARNING_STRING, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -1127,7 +1127,7 @@ namespace DraveRia
 
                 Uri unmuteUri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Playback\\Volume.png", UriKind.Absolute);
                 isMute = false;
-                imMute.ToolTip = GuiService.GetDefaultGuiService().GetLanuageString("MUTE", "PanelForm", "Mute");
+                imMute.ToolTip = GuiService.GetDefaultGuiService().GetLanguageString("MUTE", "PanelForm", "Mute");
 
                 ImageSource unmuteImage = new BitmapImage(unmuteUri);
                 imMute.Source = unmuteImage;
@@ -1138,7 +1138,7 @@ namespace DraveRia
                 {
                     Uri muteUri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Playback\\Mute.png", UriKind.Absolute);
                     isMute = true;
-                    imMute.ToolTip = GuiService.GetDefaultGuiService().GetLanuageString("UNMUTE", "PanelForm", "Unmute");
+                    imMute.ToolTip = GuiService.GetDefaultGuiService().GetLanguageString("UNMUTE", "PanelForm", "Unmute");
 
                     ImageSource muteImage = new BitmapImage(muteUri);
                     imMute.Source = muteImage;

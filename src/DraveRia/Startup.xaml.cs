@@ -24,12 +24,12 @@ namespace DraveRia
             GetIniFile gii = new GetIniFile(InitWindow.UiFolder + "\\Functions.ini");
             try
             {
-                Title = GuiService.GetDefaultGuiService().GetLanuageString(
+                Title = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "WINDOW_TITLE", "TITLE"),
                     _sSSsection,
                     CustomerInfo.m_NssProductionName
                     );
-                lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                lbProductName.Content = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "LABEL_PRODUCT_NAME", "PRODUCT_NAME"),
                     _sSSsection,
                     "ScreenShare"

@@ -195,32 +195,32 @@ namespace DraveRia
             GetIniFile gii = new GetIniFile(InitWindow.UiFolder + "\\Functions.ini");
             try
             {
-                Title = GuiService.GetDefaultGuiService().GetLanuageString(
+                Title = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "WINDOW_TITLE", "TITLE"),
                     _sSSsection,
                     CustomerInfo.m_NssProductionName
                     );
-                lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                lbProductName.Content = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "LABEL_PRODUCT_NAME", "PRODUCT_NAME"),
                     _sSSsection,
                     "ScreenShare"
                     );
-                tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString(
+                tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "LABEL_CONNECT_MESSAGE", "CONNECT_MESSAGE"),
                     _sSSsection,
                     "Connection Failed"
                     );
-                btnHelp.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                btnHelp.Content = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "BUTTON_HELP", "HELP"),
                     _sSSsection,
                     "Help"
                     );
-                btnCancel.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                btnCancel.Content = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "BUTTON_CANCEL", "CANCEL"),
                     _sSSsection,
                     "Cancel"
                     );
-                btnTry.Content = GuiService.GetDefaultGuiService().GetLanuageString(
+                btnTry.Content = GuiService.GetDefaultGuiService().GetLanguageString(
                     gii.GetStrValue(_sSSsection, "BUTTTON_TRY", "TRY"),
                     _sSSsection,
                     "Try Again"
