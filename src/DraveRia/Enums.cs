@@ -32,7 +32,7 @@ namespace DraveRia
     /// <summary>
     /// Where a preview frame's receipt stands: its 8-byte length, its body, then done.
     /// </summary>
-    public enum FileReceivetate
+    public enum FileReceiveState
     {
         kFileReceiveOperationStateStart,
         kFileReceiveOperationStateHeader,

@@ -40,7 +40,7 @@ namespace DraveRia
         DispatcherTimer m_Timer;
         int m_RefreshScheme;
 
-        FileReceivetate m_ReceiveState;
+        FileReceiveState m_ReceiveState;
         MemoryStream m_ReadStream;
         MemoryStream m_BufferStream;
 
@@ -127,7 +127,7 @@ namespace DraveRia
 
             if(Result)
             {
-                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateStart;
+                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateStart;
             }
 
             if(this.m_RefreshScheme == 0)
@@ -166,7 +166,7 @@ namespace DraveRia
                 return false;
             }
             // An image still arriving is not cut off by asking for the next.
-            if(m_ReceiveState != FileReceivetate.kFileReceiveOperationStateStart)
+            if(m_ReceiveState != FileReceiveState.kFileReceiveOperationStateStart)
             {
                 return false;
             }
@@ -186,7 +186,7 @@ namespace DraveRia
 
             if(Result)
             {
-                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateStart;
+                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateStart;
             }
 
             return Result;
@@ -291,7 +291,7 @@ namespace DraveRia
                         {
                             uint dataLen = (uint)InData["DataLen"];
 
-                            if (m_ReceiveState == FileReceivetate.kFileReceiveOperationStateStart)
+                            if (m_ReceiveState == FileReceiveState.kFileReceiveOperationStateStart)
                             {
                                 m_BufferOffset = 0;
                                 m_BufferLength = 0;
@@ -301,7 +301,7 @@ namespace DraveRia
                                 m_BufferStream = new MemoryStream();
 
                                 m_BufferLength = 8;
-                                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateHeader;
+                                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateHeader;
                             }
                             
                             if (dataLen < 0)
@@ -336,17 +336,17 @@ namespace DraveRia
                                     default:
                                         break;
 
-                                    case FileReceivetate.kFileReceiveOperationStateHeader:
+                                    case FileReceiveState.kFileReceiveOperationStateHeader:
                                         this.ProcessHeaderBuffer(byteBuffer);
                                         this.SetupNextReceiveBuffer();
                                         break;
 
-                                    case FileReceivetate.kFileReceiveOperationStateBody:
+                                    case FileReceiveState.kFileReceiveOperationStateBody:
                                         this.ProcessBodyBuffer(byteBuffer);
                                         this.SetupNextReceiveBuffer();
                                         break;
 
-                                    case FileReceivetate.kFileReceiveOperationStateTrailer:
+                                    case FileReceiveState.kFileReceiveOperationStateTrailer:
                                         this.ProcessTrailerBuffer(byteBuffer);
                                         break;                    
                                }
@@ -405,11 +405,11 @@ namespace DraveRia
                 }
                     
                 m_BufferLength = nNeed;
-                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateBody;
+                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateBody;
             }
             else
             {
-                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateTrailer;
+                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateTrailer;
 
                 if (m_bRunning == false)
                     return;
@@ -421,7 +421,7 @@ namespace DraveRia
                 m_BufferLength = 0;
                 m_DataOffset = 0;
 
-                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateStart;
+                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateStart;
             }
         }
 
@@ -440,7 +440,7 @@ namespace DraveRia
         private void OnTimedEvent(Object sender, EventArgs e)
         {
             // An image still arriving is not cut off by asking for the next.
-            if(m_ReceiveState != FileReceivetate.kFileReceiveOperationStateStart)
+            if(m_ReceiveState != FileReceiveState.kFileReceiveOperationStateStart)
             {
                 return;
             }
@@ -459,7 +459,7 @@ namespace DraveRia
 
             if(Result)
             {
-                m_ReceiveState = FileReceivetate.kFileReceiveOperationStateStart;
+                m_ReceiveState = FileReceiveState.kFileReceiveOperationStateStart;
             }
         }
     };
