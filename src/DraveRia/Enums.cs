@@ -22,7 +22,7 @@ namespace DraveRia
     /// <summary>
     /// The values of Functions.ini MenuMode/ConferencePanel: how the moderator menu offers the panels.
     /// </summary>
-    public enum EnumContrlPanel
+    public enum EnumControlPanel
     {
         BasicControlPanel = 0,
         OptionalControlPanel = 1,

@@ -40,7 +40,7 @@ namespace DraveRia
         private bool isNewUI = false;
         private bool isMute = false;
         private int Volume_num = 0;
-        private int ContrlPanel = (int)EnumContrlPanel.BasicControlPanel;
+        private int ControlPanel = (int)EnumControlPanel.BasicControlPanel;
 
         // Start options: replace what another client presents, and broadcast to other receivers.
         private bool m_bOverwrite = false;
