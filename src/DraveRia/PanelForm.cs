@@ -44,7 +44,7 @@ namespace DraveRia
 
         // Start options: replace what another client presents, and broadcast to other receivers.
         private bool m_bOverwrite = false;
-        private bool m_bBCasExtransmit = false;
+        private bool m_bBroadcast = false;
 
         private AboutForm af = null;
         private AdvancedOptions formAdvOpt = null;
@@ -499,7 +499,7 @@ namespace DraveRia
         {
             Dictionary<string, object> options = new Dictionary<string, object>();
             options["Overwrite"] = m_bOverwrite;
-            options["Broadcast"] = m_bBCasExtransmit;
+            options["Broadcast"] = m_bBroadcast;
             m_Server.StartFeature(m_ScreenMirror, options);
         }
 
