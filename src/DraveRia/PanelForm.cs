@@ -679,11 +679,11 @@ namespace DraveRia
             string iniPath = InitWindow.UiFolder + "\\Functions.ini";
             if (!File.Exists(iniPath))
                 return;
-            TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
+            TalviVel.GetIniFile iniFile = new TalviVel.GetIniFile(iniPath);
 
-            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string ANNOTATOR_UNAVAILABLE_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_UNAVAILABLE_WARNING", "ANNOTATOR_UNAVAILABLE_WARNING"), "PanelForm", "Annotator.exe is not available");
-            string ANNOTATOR_RUNNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_RUNNING_WARNING", "ANNOTATOR_RUNNING_WARNING"), "PanelForm", "Annotator.exe is running");
+            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+            string ANNOTATOR_UNAVAILABLE_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_UNAVAILABLE_WARNING", "ANNOTATOR_UNAVAILABLE_WARNING"), "PanelForm", "Annotator.exe is not available");
+            string ANNOTATOR_RUNNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_RUNNING_WARNING", "ANNOTATOR_RUNNING_WARNING"), "PanelForm", "Annotator.exe is running");
 
             // Only one annotator is launched: if any process named PMAnnotator is running, a
             // warning is shown instead.
@@ -813,11 +813,11 @@ namespace DraveRia
                 string iniPath = InitWindow.UiFolder + "\\Functions.ini";
                 if (!File.Exists(iniPath))
                     return;
-                TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
+                TalviVel.GetIniFile iniFile = new TalviVel.GetIniFile(iniPath);
 
-                string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-                string SOFTWARE_UPDATE_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_SOFTWARE_UPDATE_WARNING", "SOFTWARE_UPDATE_WARNING"), "PanelForm", "No software update setting!");
-                strObj.Dispose();
+                string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+                string SOFTWARE_UPDATE_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "MESSAGEBOX_SOFTWARE_UPDATE_WARNING", "SOFTWARE_UPDATE_WARNING"), "PanelForm", "No software update setting!");
+                iniFile.Dispose();
 
                 System.Windows.MessageBox.Show(SOFTWARE_UPDATE_STRING, WARNING_STRING, MessageBoxButton.OK, MessageBoxImage.Stop);
                 return;
@@ -1011,11 +1011,11 @@ namespace DraveRia
             if (!File.Exists(iniPath))
                 return;
 
-            TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
+            TalviVel.GetIniFile iniFile = new TalviVel.GetIniFile(iniPath);
 
-            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string CHANGE_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_CHANGE_ADMIN_PASSWORD_WARNING", "CHANGE_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to change admin password?");
-            strObj.Dispose();
+            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+            string CHANGE_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "MESSAGEBOX_CHANGE_ADMIN_PASSWORD_WARNING", "CHANGE_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to change admin password?");
+            iniFile.Dispose();
 
             MessageBoxResult ret = System.Windows.MessageBox.Show(CHANGE_ADMIN_PASSWORD_STRING, WARNING_STRING, MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (ret == MessageBoxResult.Yes)
@@ -1042,11 +1042,11 @@ namespace DraveRia
             if (!File.Exists(iniPath))
                 return;
 
-            TalviVel.GetIniFile strObj = new TalviVel.GetIniFile(iniPath);
+            TalviVel.GetIniFile iniFile = new TalviVel.GetIniFile(iniPath);
 
-            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string RESET_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanguageString(strObj.GetStrValue("PanelForm", "MESSAGEBOX_RESET_ADMIN_PASSWORD_WARNING", "RESET_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to reset admin password?");
-            strObj.Dispose();
+            string WARNING_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
+            string RESET_ADMIN_PASSWORD_STRING = GuiService.GetDefaultGuiService().GetLanguageString(iniFile.GetStrValue("PanelForm", "MESSAGEBOX_RESET_ADMIN_PASSWORD_WARNING", "RESET_ADMIN_PASSWORD_WARNING"), "PanelForm", "Do you want to reset admin password?");
+            iniFile.Dispose();
 
             MessageBoxResult ret = System.Windows.MessageBox.Show(RESET_ADMIN_PASSWORD_STRING, WARNING_STRING, MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (ret == MessageBoxResult.Yes)
