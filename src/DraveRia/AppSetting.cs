@@ -447,10 +447,9 @@ namespace DraveRia
         /// </summary>
         public static Boolean LoadLastAttachedDisplay(ref string DeviceName, ref uint TargetID)
         {
-            RegistryKey rk = null;
             AppSetting gSetting = AppSetting.GetDefaultSetting();
 
-            rk = Registry.CurrentUser.OpenSubKey(gSetting.m_RegKey, true);
+            RegistryKey rk = Registry.CurrentUser.OpenSubKey(gSetting.m_RegKey, true);
             if (rk == null)
                 return false;
             DeviceName = rk.GetValue("AttachedDisplay_DeviceName", "").ToString();
@@ -467,9 +466,8 @@ namespace DraveRia
 
         public static Boolean SaveAttachedDisplay(string DeviceName, uint TargetID)
         {
-            RegistryKey rk = null;
             AppSetting gSetting = AppSetting.GetDefaultSetting();
-            rk = Registry.CurrentUser.OpenSubKey(gSetting.m_RegKey, true);
+            RegistryKey rk = Registry.CurrentUser.OpenSubKey(gSetting.m_RegKey, true);
             if (rk == null) return false;
             // An empty device name clears both stored values instead of saving an empty entry.
             if (DeviceName == "")

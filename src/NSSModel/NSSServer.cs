@@ -476,10 +476,9 @@ namespace NSSModel
             ConnectStatus = 2;
             CurrentControlMode = 0;
             isAdm = false;
-            PMPlayerError err;
             PMPBCManaged CSPBC = null;
 
-            err = player.Connect(record, "PBC_ConferenceService", ref CSPBC);
+            PMPlayerError err = player.Connect(record, "PBC_ConferenceService", ref CSPBC);
             if (err != PMPlayerError.NON_BLOCK)
             {
                 ConnectStatus = 1;
